@@ -1,0 +1,5 @@
+using MA.Model.TCPMessaging;
+
+namespace MA.Model
+{
+}

@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace WebBrowserExtensibility
+{
+    /// <summary>
+    /// Handler signature for navigation errors. Details arrive in the event arguments.
+    /// </summary>
+    public delegate void WebBrowserNavigateErrorEventHandler(object sender, WebBrowserNavigateErrorEventArgs e);
+}
