@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace MELRONIX.Utility
+namespace MA.Utility
 {
 	struct NETRESOURCE
 	{

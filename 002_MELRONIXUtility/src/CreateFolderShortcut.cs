@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-namespace MELRONIX.Utility
+namespace MA.Utility
 {
 	class CreateFolderShortcut
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace MELRONIX.Utility
+namespace MA.Utility
 {
   public class Kernel32Dll
   {

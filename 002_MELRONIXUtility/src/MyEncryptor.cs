@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using System.IO;
 using System.Security.Principal;
 
-namespace MELRONIX.Utility
+namespace MA.Utility
 {
 	public class MyEncryptor
 	{

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Threading;
 using System.IO;
 
-namespace MELRONIX.Utility
+namespace MA.Utility
 {
 	public class NetworkShortcuts
 	{

@@ -1,6 +1,6 @@
 using System;
 
-namespace MELRONIX.Utility
+namespace MA.Utility
 {
   /// <summary>
   /// Gets operating system information.

@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 
-namespace MELRONIX.Utility
+namespace MA.Utility
 {
 	public class Paths
 	{

@@ -1,6 +1,6 @@
 using System;
 
-namespace MELRONIX.Utility
+namespace MA.Utility
 {
 	public class Serializer<T>
 	{

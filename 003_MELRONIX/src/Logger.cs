@@ -3,7 +3,7 @@ using System.Text;
 using System.IO;
 using System.Windows.Forms;
 
-namespace MELRONIX
+namespace MA
 {
     public class LogBase
     {

@@ -167,6 +167,20 @@ namespace MA
             // A class with backup disabled scores -120 after the multiplier, which drops it below
             // every other class.
             SetsScores[Model.FileClassDetailed.BackupDisabled] = -20;
+
+            // The file types of BackupFileClasses score as the set they belong to.
+            SetsScores[Model.FileClassDetailed.POWERPOINT] = SetsScores[Model.FileClassDetailed.Documents];
+            SetsScores[Model.FileClassDetailed.WORDPROCESSOR] = SetsScores[Model.FileClassDetailed.Documents];
+            SetsScores[Model.FileClassDetailed.TEXTFILE] = SetsScores[Model.FileClassDetailed.CommonDocs];
+            SetsScores[Model.FileClassDetailed.PICTUREFILE] = SetsScores[Model.FileClassDetailed.Pictures];
+            SetsScores[Model.FileClassDetailed.PICTUREWORKFILE] = SetsScores[Model.FileClassDetailed.Pictures];
+            SetsScores[Model.FileClassDetailed.CARTOON] = SetsScores[Model.FileClassDetailed.Pictures];
+            SetsScores[Model.FileClassDetailed.MOVIEFILE] = SetsScores[Model.FileClassDetailed.Video];
+            SetsScores[Model.FileClassDetailed.MUSICFILE] = SetsScores[Model.FileClassDetailed.Audio];
+            SetsScores[Model.FileClassDetailed.MUSIC_WORKFILE] = SetsScores[Model.FileClassDetailed.Audio];
+            SetsScores[Model.FileClassDetailed.SCRIPTFILE] = SetsScores[Model.FileClassDetailed.Programs];
+            SetsScores[Model.FileClassDetailed.BINARY_STUFF] = SetsScores[Model.FileClassDetailed.Programs];
+            SetsScores[Model.FileClassDetailed.WINDOWSLINK] = SetsScores[Model.FileClassDetailed.Other];
         }
 
         // A magic number multiplier. We want to spread scores in as much sense as possible.

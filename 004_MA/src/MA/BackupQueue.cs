@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using MA.Model;
+using MELRONIX.Model;
 using System.IO;
 
 namespace MA

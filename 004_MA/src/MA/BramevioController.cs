@@ -12,7 +12,6 @@ using System.Net.Sockets;
 using System.Timers;
 using MA.Model.Network;
 using System.Security.Cryptography.X509Certificates;
-using ModelNativeInterop;
 
 namespace MA
 {
@@ -313,6 +312,23 @@ namespace MA
             checker.Check();
         }
 
+
+        #endregion
+
+        #region Scheduling
+
+        /// <summary>
+        /// A copy, so that a dialog closed without OK leaves the schedule as it was.
+        /// </summary>
+        public MELRONIX.Model.SchedulingInfoManaged GetSchedulingInfo()
+        {
+            return (MELRONIX.Model.SchedulingInfoManaged)Configuration.Instance.Schedule.Clone();
+        }
+
+        public void SetSchedulingInfo(MELRONIX.Model.SchedulingInfoManaged schedule)
+        {
+            Configuration.Instance.Schedule = schedule;
+        }
 
         #endregion
 
@@ -822,7 +838,7 @@ namespace MA
 
         
 
-        private void OnMessageReceivedFromShell(string tag, string message)
+        internal void OnMessageReceivedFromShell(string tag, string message)
         {
             ShowForm();
             // Tags are matched exactly and case-sensitively; unknown tags only bring the form
@@ -974,7 +990,7 @@ namespace MA
 
         private void OnAccountProblem(MA.Model.Network.UserAuthError userAuthError)
         {
-            if (userAuthError != Model.Network.UserAuthError.UserAuthErrorNone)
+            if (userAuthError != Model.Network.UserAuthError.UserAuthErrorNoError)
             {
                 Configuration.AccountProblem = true;
                 TimeSpan delta = new TimeSpan(DateTime.Now.Ticks - Configuration.Instance.dateOfLastAccountStatusPrompt.Ticks);
@@ -997,7 +1013,7 @@ namespace MA
             Model.Network.UserAuthError authError = checkLogin.CheckAccountStateBlocking(Configuration.Instance.UserName, Configuration.Instance.PassWord);
             // A problem was already reported, so a check that comes back clean is still reported
             // as a generic error.
-            if (authError == Model.Network.UserAuthError.UserAuthErrorNone)
+            if (authError == Model.Network.UserAuthError.UserAuthErrorNoError)
                 return MA.Model.Network.UserAuthError.UserAuthErrorGeneric;
             return authError;
         }

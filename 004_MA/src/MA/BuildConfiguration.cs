@@ -9,12 +9,12 @@ namespace MA
         public static bool InternalBuild = false;
         public static bool EnableTracing = false;
 
-        static string BaseServer { get { return "cloudstore.example"; } }
+        internal static string BaseServer { get { return "cloudstore.example"; } }
         /// <summary>
         /// When the DevelServer setting is not empty, it goes in front of each host name and sends
         /// every request to that server.
         /// </summary>
-        static string DevelopmentServerPrefix { get { return MA.Properties.Settings.Default.DevelServer; } }
+        internal static string DevelopmentServerPrefix { get { return MA.Properties.Settings.Default.DevelServer; } }
 
         static string HTTPS = "https://";
         static string HTTP = "http://";

@@ -8,12 +8,7 @@ using MA.UI.PresentModels;
 using MA.Utility;
 using System.Collections.Generic;
 using MA.Model;
-using MausService = MA.Model.Service.MausService;
-using MA.ServiceLibrary;
 using System.Security.Cryptography;
-using MA.IO;
-using MA.ModelNativeWrapper;
-using MA.Model.DatabaseModels;
 
 namespace MA
 {

@@ -127,13 +127,13 @@ namespace MA
                     // if its blocked then there's sharing collision with another machine
                     // we will attempt file uploading again very soon (because of its lowered score)
                     logAsError = false;
-                    err = ErrorLevel.success;
+                    err = ErrorLevel.Success;
                     break;
                 case ResultCode.ErrPathNotFound:
                     Logger.Instance.log("File not found, deleting from queue: " + fileInfo.path);
                     BackupQueueManager.Instance.Remove(fileInfo.path);
                     logAsError = false;
-                    err = ErrorLevel.success;
+                    err = ErrorLevel.Success;
                     msWantSleep = SleepOnFileNotFound;
                     break;
                 case ResultCode.ErrNetUnavailable:

@@ -70,7 +70,7 @@ namespace MA
             BackupFoldersMap basedirs = new BackupFoldersMap();
             // Whole drives become the default selection, and removable drives are included only
             // when the configuration enables them.
-            string[] drives = FileSystemUtils.GetSystemDrives(Configuration.Instance.BackupRemovableDevices);
+            string[] drives = FileSystemUtils.GetSystemDrives(Configuration.Instance.BackupRemovableDevices).ToArray();
             foreach (string drive in drives)
             {
                 basedirs.Add(FileSystemUtils.StandardizePath(drive));
@@ -114,7 +114,7 @@ namespace MA
             }
 
             //Exclude system volume additional folders and recycle bins
-            string[] systemDrives = FileSystemUtils.GetSystemDrives(true);
+            string[] systemDrives = FileSystemUtils.GetSystemDrives(true).ToArray();
             foreach (string drive in systemDrives)
             {
                 string drivePath = drive + MA.Utility.Paths.DirectorySeparator;

@@ -11,10 +11,8 @@ using System.Web;
 using MA.Utility;
 using MA.UI;
 using MA.Model;
-using Logger;
 using MA.Model.Network;
 using ZALNENOR.Sharepoint;
-using MA.Model.BackupProgress;
 using System.Diagnostics;
 
 namespace MA
@@ -116,7 +114,7 @@ namespace MA
             toolTip1.SetToolTip(pictureDocuments, tooltip);
             toolTip1.SetToolTip(labelDocuments, tooltip);
 
-            tooltip = GetExtensionsTooltip(FileClass.Photos);
+            tooltip = GetExtensionsTooltip(FileClass.Media);
             toolTip1.SetToolTip(picturePhotos, tooltip);
             toolTip1.SetToolTip(labelPhotoVideo, tooltip);
 
@@ -166,7 +164,7 @@ namespace MA
             }
             else
             {
-                if (authError != UserAuthError.NoError)
+                if (authError != UserAuthError.UserAuthErrorNoError)
                 {
                     ShowRenewButton(true);
                     labelSubscriptionExpired.Text = MA.Model.EventLog.GetUserAccountProblemDescription(authError);
@@ -925,12 +923,12 @@ namespace MA
             UpdateUIStatus();
 
             progressBarDocs.Value = BackupQueueManager.Instance.GetBackupProgress(FileClass.Documents);
-            progressBarPhotos.Value = BackupQueueManager.Instance.GetBackupProgress(FileClass.Photos);
-            progressBarSystem.Value = BackupQueueManager.Instance.GetBackupProgress(FileClass.OtherOrSystem);
+            progressBarPhotos.Value = BackupQueueManager.Instance.GetBackupProgress(FileClass.Media);
+            progressBarSystem.Value = BackupQueueManager.Instance.GetBackupProgress(FileClass.Other);
 
             labelDocumentsCount.Text = FormatFraction( BackupQueueManager.Instance.GetFileClassCountBackedup(FileClass.Documents), BackupQueueManager.Instance.GetFileClassCount(FileClass.Documents) );
-            labelPhotoCount.Text = FormatFraction( BackupQueueManager.Instance.GetFileClassCountBackedup(FileClass.Photos), BackupQueueManager.Instance.GetFileClassCount(FileClass.Photos) );
-            labelSystemCount.Text = FormatFraction( BackupQueueManager.Instance.GetFileClassCountBackedup(FileClass.OtherOrSystem), BackupQueueManager.Instance.GetFileClassCount(FileClass.OtherOrSystem) );
+            labelPhotoCount.Text = FormatFraction( BackupQueueManager.Instance.GetFileClassCountBackedup(FileClass.Media), BackupQueueManager.Instance.GetFileClassCount(FileClass.Media) );
+            labelSystemCount.Text = FormatFraction( BackupQueueManager.Instance.GetFileClassCountBackedup(FileClass.Other), BackupQueueManager.Instance.GetFileClassCount(FileClass.Other) );
 
             String crawlingIndicator = "";
             if (BackupQueueManager.Instance.IsCrawling)

@@ -1,4 +1,3 @@
-using MemoUtility;
 
 namespace MA
 {

@@ -139,11 +139,11 @@ namespace MA.Model
         }
 
         /// <summary>
-        /// Leaves a NotBegun cycle alone so that BackupBegun can still record TimeBegun.
+        /// Leaves a Starting cycle alone so that BackupBegun can still record TimeBegun.
         /// </summary>
         public void SetStatusRunning()
         {
-            if (CurrentStatus != BackupCycle.BackupRunningStatus.NotBegun)
+            if (CurrentStatus != BackupCycle.BackupRunningStatus.Starting)
                 CurrentStatus = BackupCycle.BackupRunningStatus.Running;
         }
 
@@ -174,7 +174,7 @@ namespace MA.Model
         /// </summary>
         public void BackupBegun()
         {
-            if (CurrentStatus == BackupCycle.BackupRunningStatus.NotBegun)
+            if (CurrentStatus == BackupCycle.BackupRunningStatus.Starting)
             {
                 CurrentStatus = BackupCycle.BackupRunningStatus.Running;
                 CurrentBackup.TimeBegun = DateTime.Now;

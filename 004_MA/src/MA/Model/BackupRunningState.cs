@@ -1,7 +1,5 @@
-using MA.Model.Network.DatastructureCs;
 using MA.Utility;
 using System.Collections.Concurrent;
-using MA.Log;
 
 namespace MA.Model
 {

@@ -1,12 +1,7 @@
 using System;
-using MausService = MA.Model.Service.MausService;
-using MA.ServiceLibrary;
 using MA.Utility;
 using System.Windows.Forms;
 using MA.Model.Network;
-using MA.Model.DatabaseModels;
-using MA.ModelNativeWrapper;
-using MA.Model.CrashReporting;
 
 namespace MA.Model
 {

@@ -1,11 +1,7 @@
 using System;
-using MA.Log;
 using System.Threading;
-using MA.Model.Network.DatastructureCs;
 using MA.Model.Network;
 using MA.Utility;
-using MA.Model.Network.DatastructureCommon;
-using MA.Common;
 
 namespace MA.Model
 {

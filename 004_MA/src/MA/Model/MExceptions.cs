@@ -1,4 +1,3 @@
-using MA.Model.TCPMessaging;
 
 namespace MA.Model
 {

@@ -1,8 +1,5 @@
-using MA.Log;
 using System.Windows.Forms;
-using MA.Common;
 using MA.Utility;
-using MA.Controller;
 
 namespace MA.UI
 {

@@ -1,9 +1,5 @@
 using System.Windows.Forms;
-using MA.Model.Network.DatastructureCs;
 using System.Security.Cryptography;
-using MA.Log;
-using MA.Controller.CrossPlatform;
-using MA.Common;
 using MA.Utility;
 
 namespace MA.Model.Network

@@ -1,5 +1,4 @@
 using MA.Utility;
-using MA.IO;
 namespace MA.Model.Network
 {
 	/// <summary>

@@ -1,6 +1,3 @@
-using MA.Model.LowLevel;
-using MA.Model.ModeSwitch;
-using MA.Model.LowLevel.TCPAPI;
 
 namespace MA.Model.Network
 {

@@ -1,11 +1,6 @@
 using MA.Utility;
-using MA.Exceptions;
 using System.Net.Sockets;
-using MA.Controller;
-using MA.Log;
 using MA.Model.Network;
-using MA.Model.Network.DatastructureCs;
-using MA.Common;
 
 
 namespace MA.Model.Network
