@@ -131,7 +131,8 @@ namespace MA
 
         public void SpawnInitialCrawling()
         {
-            crawler.SetInitialCrawling();
+            if (crawler != null)
+                crawler.SetInitialCrawling();
         }
 
         public void AllowCrawlerToStartNowWithoutWaiting()
@@ -141,12 +142,14 @@ namespace MA
         }
 
         /// <summary>
-        /// The crawler's pause: while the backup is suspended it goes on one item a second.
+        /// A crawl going on means the backup is running: the current cycle is told, so it does not
+        /// complete before the crawl does.
         /// </summary>
         public void CrawlProgress()
         {
-            if (paused)
-                Thread.Sleep(BuildConfiguration.InactivitySleepTime);
+            BramevioController controller = BramevioController.Instance;
+            if (controller != null && controller.BackupLog.CurrentStatus != BackupCycle.BackupRunningStatus.Running)
+                controller.BackupLog.SetStatusRunning();
         }
 
         /// <summary>

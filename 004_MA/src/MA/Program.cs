@@ -8,6 +8,7 @@ namespace MA
     static class Program
     {
         private static SingleInstanceChecker singleInstanceChecker;
+        private static readonly string[] ShellTags = new string[] { "sendFile", "sendFileToFriend", "fileInfo" };
 
         /// <summary>
         /// A second start brings the running program to the front and exits.
@@ -41,7 +42,7 @@ namespace MA
             string[] arguments = null;
             CommandLineParser.LoadRdpCommandLineArgs(ref arguments);
             int tag = CommandLineParser.RdpCommandLineArgsStartWith;
-            if (arguments.Length < tag + 2)
+            if (arguments.Length < tag + 2 || Array.IndexOf(ShellTags, arguments[tag]) < 0)
                 return;
             BramevioController controller = BramevioController.Instance;
             controller.mainForm.BeginInvoke(new InterprocessMessages.OnMessageReceivedDelegate(controller.OnMessageReceivedFromShell),

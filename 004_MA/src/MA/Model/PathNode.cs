@@ -12,7 +12,7 @@ namespace MA.Model
     [Serializable]
     public class PathNode
     {
-        public string Name;
+        public string Name = "";
         public PathNode Father;
         public List<PathNode> Children;
         public bool ForceInclusion;

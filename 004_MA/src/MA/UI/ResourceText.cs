@@ -99,5 +99,45 @@ namespace MA.UI
         public static string WorkingOn { get { return ResourceManager.GetString("WorkingOn"); } }
         public static string NewVersionAvailable { get { return ResourceManager.GetString("NewVersionAvailable"); } }
         public static string NoNewVersion { get { return ResourceManager.GetString("NoNewVersion"); } }
+        public static string WizardHaveAccount { get { return ResourceManager.GetString("WizardHaveAccount"); } }
+        public static string WizardHaveScratchcard { get { return ResourceManager.GetString("WizardHaveScratchcard"); } }
+        public static string WizardFreeTrial { get { return ResourceManager.GetString("WizardFreeTrial"); } }
+        public static string WizardUserName { get { return ResourceManager.GetString("WizardUserName"); } }
+        public static string WizardPassword { get { return ResourceManager.GetString("WizardPassword"); } }
+        public static string WizardScratchcardCode { get { return ResourceManager.GetString("WizardScratchcardCode"); } }
+        public static string WizardNewAccountHint { get { return ResourceManager.GetString("WizardNewAccountHint"); } }
+        public static string WizardChooseFolders { get { return ResourceManager.GetString("WizardChooseFolders"); } }
+        public static string WizardChecking { get { return ResourceManager.GetString("WizardChecking"); } }
+        public static string WizardBack { get { return ResourceManager.GetString("WizardBack"); } }
+        public static string WizardNext { get { return ResourceManager.GetString("WizardNext"); } }
+        public static string WizardFinish { get { return ResourceManager.GetString("WizardFinish"); } }
+        public static string WizardCancel { get { return ResourceManager.GetString("WizardCancel"); } }
+        public static string ScratchcardAlreadyUsed { get { return ResourceManager.GetString("ScratchcardAlreadyUsed"); } }
+        public static string ScratchcardNotValid { get { return ResourceManager.GetString("ScratchcardNotValid"); } }
+        public static string UsernameAlreadyInUse { get { return ResourceManager.GetString("UsernameAlreadyInUse"); } }
+        public static string Statistics { get { return ResourceManager.GetString("Statistics"); } }
+        public static string FailuresReport { get { return ResourceManager.GetString("FailuresReport"); } }
+        public static string StatisticName { get { return ResourceManager.GetString("StatisticName"); } }
+        public static string StatisticValue { get { return ResourceManager.GetString("StatisticValue"); } }
+        public static string StatFilesBackedUp { get { return ResourceManager.GetString("StatFilesBackedUp"); } }
+        public static string StatFilesEverBackedUp { get { return ResourceManager.GetString("StatFilesEverBackedUp"); } }
+        public static string StatBytesBackedUp { get { return ResourceManager.GetString("StatBytesBackedUp"); } }
+        public static string StatSpeed { get { return ResourceManager.GetString("StatSpeed"); } }
+        public static string StatSpeedIntraTransfer { get { return ResourceManager.GetString("StatSpeedIntraTransfer"); } }
+        public static string StatTimeToFinish { get { return ResourceManager.GetString("StatTimeToFinish"); } }
+        public static string StatBackupFolders { get { return ResourceManager.GetString("StatBackupFolders"); } }
+        public static string StatExcludeFolders { get { return ResourceManager.GetString("StatExcludeFolders"); } }
+        public static string StatSessionStart { get { return ResourceManager.GetString("StatSessionStart"); } }
+        public static string StatFilesTransferred { get { return ResourceManager.GetString("StatFilesTransferred"); } }
+        public static string StatFilesAlreadyThere { get { return ResourceManager.GetString("StatFilesAlreadyThere"); } }
+        public static string StatFilesFailed { get { return ResourceManager.GetString("StatFilesFailed"); } }
+        public static string StatSegmentsSent { get { return ResourceManager.GetString("StatSegmentsSent"); } }
+        public static string StatSegmentsFailed { get { return ResourceManager.GetString("StatSegmentsFailed"); } }
+        public static string StatCrawlingStarted { get { return ResourceManager.GetString("StatCrawlingStarted"); } }
+        public static string StatCrawlingFinished { get { return ResourceManager.GetString("StatCrawlingFinished"); } }
+        public static string ColumnFile { get { return ResourceManager.GetString("ColumnFile"); } }
+        public static string ColumnResult { get { return ResourceManager.GetString("ColumnResult"); } }
+        public static string ColumnLastAttempt { get { return ResourceManager.GetString("ColumnLastAttempt"); } }
+        public static string ColumnSize { get { return ResourceManager.GetString("ColumnSize"); } }
     }
 }
