@@ -117,7 +117,7 @@ namespace MA
             string[] systemDrives = FileSystemUtils.GetSystemDrives(true).ToArray();
             foreach (string drive in systemDrives)
             {
-                string drivePath = drive + MA.Utility.Paths.DirectorySeparator;
+                string drivePath = drive.TrimEnd(MA.Utility.Paths.DirectorySeparator) + MA.Utility.Paths.DirectorySeparator;
 
                 AddExludeFolder(drivePath + "System Volume Information");
 

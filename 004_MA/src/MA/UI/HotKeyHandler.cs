@@ -37,7 +37,7 @@ namespace MA.UI
 
         public HotKeyHandler()
         {
-            CreateHandle(new CreateParams());
+            CreateHandle(new CreateParams { Caption = "" });
         }
 
         public void Register(Keys key, Modifiers modifiers)

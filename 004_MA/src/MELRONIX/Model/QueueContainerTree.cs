@@ -391,9 +391,9 @@ namespace MELRONIX.Model
 
         private BackupFileInfo GetDataFromNode(PathNode node, string path)
         {
-            if (node is PathNodeDirectory)
+            if (!(node is PathNodeFile))
             {
-                // Directory nodes carry no backup info, so they yield null.
+                // Directory nodes, and the root, carry no backup info, so they yield null.
                 return null;
             }
             else

@@ -135,10 +135,12 @@ namespace MA.Model.Network
             posted = true;
             response = ParseResponse(reply);
             string value;
-            if (response.TryGetValue(ServerResponseParameter.Delay, out value))
-                int.TryParse(value, out serverDelayMs);
-            if (response.TryGetValue(ServerResponseParameter.SegmentSize, out value))
-                long.TryParse(value, out segmentSize);
+            int delay;
+            if (response.TryGetValue(ServerResponseParameter.Delay, out value) && int.TryParse(value, out delay))
+                serverDelayMs = delay;
+            long size;
+            if (response.TryGetValue(ServerResponseParameter.SegmentSize, out value) && long.TryParse(value, out size) && size > 0)
+                segmentSize = size;
             if (response.TryGetValue(ServerResponseParameter.Response, out value) && (value == "0" || value == "1"))
                 return true;
 

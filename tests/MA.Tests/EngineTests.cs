@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using System.IO;
+using MA.Model;
+using Xunit;
+
+namespace MA.Tests
+{
+    [Collection("Program")]
+    public class EngineTests
+    {
+        private ProgramFixture program;
+        private string root;
+
+        /// <summary>
+        /// A tree of two documents, a picture, a temporary file and an excluded folder, crawled by
+        /// the program's engine from an empty queue, with nothing uploading.
+        /// </summary>
+        public EngineTests(ProgramFixture program)
+        {
+            this.program = program;
+            program.OnUI(delegate { program.Controller.Suspend(); });
+            root = TestFolders.Fresh("engine");
+            Directory.CreateDirectory(Path.Combine(root, "docs"));
+            Directory.CreateDirectory(Path.Combine(root, "private"));
+            File.WriteAllText(Path.Combine(root, "docs", "report.doc"), "report");
+            File.WriteAllText(Path.Combine(root, "docs", "notes.txt"), "notes");
+            File.WriteAllText(Path.Combine(root, "holiday.jpg"), "picture");
+            File.WriteAllText(Path.Combine(root, "scratch.tmp"), "temporary");
+            File.WriteAllText(Path.Combine(root, "private", "secret.doc"), "secret");
+            Configuration.Instance.FoldersToBackup = new BackupFoldersMap { root };
+            Configuration.Instance.ExcludeFolders = new BackupFoldersMap { Path.Combine(root, "private") };
+            Configuration.Instance.ExtensionsLowered.Clear();
+            BackupQueueManager engine = BackupQueueManager.Instance;
+            engine.RestartBackup();
+            engine.Initialize(false, true);
+            engine.SpawnInitialCrawling();
+            Assert.True(ProgramFixture.WaitFor(delegate { return engine.NumFiles == 3 && !engine.IsCrawling; }, 30), "crawl queued " + engine.NumFiles);
+        }
+
+        string PathOf(params string[] parts)
+        {
+            return Path.Combine(root, Path.Combine(parts));
+        }
+
+        [Fact]
+        public void CrawlQueuesTheSelectedFilesAndNotTheExcludedOnes()
+        {
+            BackupQueueManager engine = BackupQueueManager.Instance;
+            Assert.NotNull(engine.FindFile(PathOf("docs", "report.doc")));
+            Assert.NotNull(engine.FindFile(PathOf("docs", "notes.txt")));
+            Assert.NotNull(engine.FindFile(PathOf("holiday.jpg")));
+            Assert.Null(engine.FindFile(PathOf("private", "secret.doc")));
+            Assert.Null(engine.FindFile(PathOf("scratch.tmp")));
+            Assert.Equal(PathOf("docs", "report.doc"), engine.GetNextFileToDispatch(0).path);
+        }
+
+        [Fact]
+        public void CountsAndProgressFollowFilesBackedUp()
+        {
+            BackupQueueManager engine = BackupQueueManager.Instance;
+            engine.PushAtTheEnd(engine.FindFile(PathOf("docs", "report.doc")), true);
+
+            Assert.Equal(2, engine.GetFileClassCount(FileClass.Documents));
+            Assert.Equal(1, engine.GetFileClassCountBackedup(FileClass.Documents));
+            Assert.Equal(50, engine.GetBackupProgress(FileClass.Documents));
+            Assert.Equal(0, engine.GetBackupProgress(FileClass.Media));
+            Assert.Equal(33, engine.GetBackupProgress());
+            Assert.Equal(2, engine.NumToBackup);
+            Assert.Equal("1/3 " + MA.UI.ResourceText.Files, engine.GetBackupProgressStatMessage(true));
+        }
+
+        [Fact]
+        public void ValidateBackupDropsADeletedFile()
+        {
+            File.Delete(PathOf("docs", "notes.txt"));
+            BackupQueueManager.Instance.ValidateBackup();
+            Assert.Null(BackupQueueManager.Instance.FindFile(PathOf("docs", "notes.txt")));
+            Assert.Equal(2, BackupQueueManager.Instance.NumFiles);
+        }
+
+        [Fact]
+        public void QueueSurvivesCloseAndInitialize()
+        {
+            BackupQueueManager engine = BackupQueueManager.Instance;
+            engine.PushAtTheEnd(engine.FindFile(PathOf("holiday.jpg")), true);
+            engine.OnClose();
+            engine.RestartBackup();
+            Assert.Equal(0, engine.NumFiles);
+
+            engine.Initialize(true, false);
+            Assert.Equal(3, engine.NumFiles);
+            Assert.Equal(1, engine.NumFilesEverBackedUp);
+            Assert.True(engine.FindFile(PathOf("holiday.jpg")).WasEverBackedUp());
+            Assert.NotNull(engine.FindFile(PathOf("docs", "report.doc")));
+        }
+
+        [Fact]
+        public void LoweringAnExtensionMovesItsFilesDown()
+        {
+            BackupQueueManager engine = BackupQueueManager.Instance;
+            Assert.Equal(".doc", Path.GetExtension(engine.GetNextFileToDispatch(0).path));
+            engine.LowerExtensionPriority(".DOC");
+            Assert.Equal(1, Configuration.Instance.ExtensionsLowered[".doc"]);
+            Assert.Equal(PathOf("docs", "notes.txt"), engine.GetNextFileToDispatch(0).path);
+            Assert.Equal(PathOf("docs", "report.doc"), engine.GetNextFileToDispatch(2).path);
+        }
+    }
+}
