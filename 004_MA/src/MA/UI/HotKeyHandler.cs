@@ -12,7 +12,7 @@ namespace MA.UI
     /// Registers one system-wide hotkey with user32 on a hidden window of its own, and raises
     /// HotKeyPressed when that window gets WM_HOTKEY.
     /// </summary>
-    class HotKeyHandler : NativeWindow
+    class HotKeyHandler : Form
     {
         [DllImport("user32.dll")]
         static extern bool RegisterHotKey(IntPtr hWnd, int id, uint fsModifiers, uint vk);
@@ -37,7 +37,8 @@ namespace MA.UI
 
         public HotKeyHandler()
         {
-            CreateHandle(new CreateParams { Caption = "" });
+            ShowInTaskbar = false;
+            IntPtr handle = Handle;
         }
 
         public void Register(Keys key, Modifiers modifiers)
@@ -48,13 +49,17 @@ namespace MA.UI
         public void Unregister()
         {
             UnregisterHotKey(Handle, HotKeyId);
-            DestroyHandle();
+            Dispose();
         }
 
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == WM_HOTKEY && HotKeyPressed != null)
-                HotKeyPressed(this, new HotKeyPressedEventArgs());
+            if (m.Msg == WM_HOTKEY)
+            {
+                if (HotKeyPressed != null)
+                    HotKeyPressed(this, new HotKeyPressedEventArgs());
+                return;
+            }
             base.WndProc(ref m);
         }
     }

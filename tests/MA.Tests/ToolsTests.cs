@@ -1,0 +1,126 @@
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using MA.Model;
+using MA.Model.Network;
+using MA.UI;
+using Xunit;
+
+namespace MA.Tests
+{
+    [Collection("Program")]
+    public class ToolsTests
+    {
+        private ProgramFixture program;
+        private string failed;
+        private string backedUp;
+
+        /// <summary>
+        /// Two queued files: one whose transfer failed, one backed up.
+        /// </summary>
+        public ToolsTests(ProgramFixture program)
+        {
+            this.program = program;
+            program.OnUI(delegate { program.Controller.Suspend(); });
+            string folder = TestFolders.Fresh("tools");
+            failed = Path.Combine(folder, "failed.doc");
+            backedUp = Path.Combine(folder, "saved.doc");
+            File.WriteAllText(failed, "failed");
+            File.WriteAllText(backedUp, "saved");
+            Configuration.Instance.FoldersToBackup = new BackupFoldersMap { folder };
+            Configuration.Instance.ExcludeFolders = new BackupFoldersMap();
+            BackupQueueManager engine = BackupQueueManager.Instance;
+            engine.RestartBackup();
+            FilesToBackupSelectionPolicy.SetupExcludedFolders();
+            engine.DoAddFile(failed, false);
+            engine.DoAddFile(backedUp, false);
+            BackupFileInfo failure = engine.FindFile(failed);
+            failure.SetResult(ResultCode.ErrNetTransfer);
+            engine.Update(failure);
+            BackupFileInfo success = engine.FindFile(backedUp);
+            success.SetResult(ResultCode.Success);
+            engine.PushAtTheEnd(success, true);
+        }
+
+        void ClickMenu(string handler)
+        {
+            typeof(Form1).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(program.Controller.mainForm, new object[] { null, null });
+        }
+
+        static ListView FindList(string name)
+        {
+            foreach (Form form in Application.OpenForms)
+            {
+                Control[] found = form.Controls.Find(name, true);
+                if (found.Length > 0 && form.Visible)
+                    return (ListView)found[0];
+            }
+            return null;
+        }
+
+        [Fact]
+        public void FailuresReportListsTheFailedFileWithItsResult()
+        {
+            string rows = program.OnUI(delegate
+            {
+                ClickMenu("showFailuresReportToolStripMenuItem_Click");
+                string text = "";
+                foreach (ListViewItem item in FindList("listFailures").Items)
+                    text += item.SubItems[0].Text + "=" + item.SubItems[1].Text + ";";
+                return text;
+            });
+            Assert.Equal(failed + "=" + EventLog.GetResultCodeString(ResultCode.ErrNetTransfer, 1) + ";", rows);
+        }
+
+        [Fact]
+        public void StatisticsFollowTheEngineCounts()
+        {
+            string before = program.OnUI(delegate
+            {
+                ClickMenu("toolStripMenuItemStatistics_Click");
+                return FindList("listStatistics").Items[0].SubItems[1].Text;
+            });
+            Assert.Equal("1/2", before);
+
+            BackupFileInfo fixedFile = BackupQueueManager.Instance.FindFile(failed);
+            fixedFile.SetResult(ResultCode.Success);
+            BackupQueueManager.Instance.PushAtTheEnd(fixedFile, true);
+            program.OnUI(delegate { program.Controller.ShowForm(); program.Controller.ToggleActive(); });
+            Assert.True(ProgramFixture.WaitFor(delegate
+            {
+                return program.OnUI(delegate { return FindList("listStatistics").Items[0].SubItems[1].Text; }) == "2/2";
+            }, 10));
+        }
+
+        [Fact]
+        public void VersionCheckTellsANewerBuildFromTheSame()
+        {
+            StandIn.Post("/_test/version", "build=" + (BuildConfiguration.BuildNumber + 1) + "&url=https://localhost/apps.cloudstore.example/setup&action=");
+            Assert.True(new CheckNewVersion().FetchUpdate());
+            StandIn.Post("/_test/version", "build=" + BuildConfiguration.BuildNumber + "&url=&action=");
+            Assert.False(new CheckNewVersion().FetchUpdate());
+            StandIn.Post("/_test/version", "build=0&url=&action=");
+        }
+
+        [Fact]
+        public void ScheduleRoundTripsThroughTheConfiguration()
+        {
+            program.OnUI(delegate
+            {
+                MELRONIX.UI.Scheduling dialog = new MELRONIX.UI.Scheduling();
+                dialog.Show();
+                ProgramFixture.Field<ComboBox>(dialog, "comboScheduleMode").SelectedIndex = 2;
+                ProgramFixture.Field<TextBox>(dialog, "textBoxBackupStarts").Text = "10:30";
+                ProgramFixture.Field<ComboBox>(dialog, "comboBackupLength").SelectedIndex = 2;
+                ProgramFixture.Field<Button>(dialog, "button1").PerformClick();
+            });
+            Configuration.Instance.Serialize();
+            Configuration.Instance.DeSerialize();
+            MELRONIX.Model.SchedulingInfoManaged schedule = program.Controller.GetSchedulingInfo();
+            Assert.Equal(MELRONIX.Model.ScheduleMode.Daily, schedule.scheduleMode);
+            Assert.Equal(10, schedule.startHour);
+            Assert.Equal(30, schedule.startMinute);
+            Assert.Equal(2, schedule.hoursToRunBackup);
+        }
+    }
+}
