@@ -142,14 +142,12 @@ namespace MA
         }
 
         /// <summary>
-        /// A crawl going on means the backup is running: the current cycle is told, so it does not
-        /// complete before the crawl does.
+        /// The crawler's pause: while the backup is suspended it goes on one item a second.
         /// </summary>
         public void CrawlProgress()
         {
-            BramevioController controller = BramevioController.Instance;
-            if (controller != null && controller.BackupLog.CurrentStatus != BackupCycle.BackupRunningStatus.Running)
-                controller.BackupLog.SetStatusRunning();
+            if (paused)
+                Thread.Sleep(BuildConfiguration.InactivitySleepTime);
         }
 
         /// <summary>

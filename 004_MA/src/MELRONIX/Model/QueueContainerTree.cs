@@ -945,9 +945,9 @@ namespace MELRONIX.Model
                     return;
                 }
 
-                // If we both were, actually don't call us: our initial call will hit us when he
-                // traverses the list.
-                if (replacer.lastBackup != nodeFileExisting.FileInfo.lastBackup)
+                // Only a file's first backup is counted: a file backed up again is already in
+                // the counters.
+                if (!nodeFileExisting.FileInfo.WasEverBackedUp() && replacer.WasEverBackedUp())
                 {
                     numBackedUp++;
                     numBackedUpClass[(int) BackupFileClasses.GetClass(replacer.path)]++;

@@ -35,6 +35,7 @@ namespace MA.Model.Network
         private long segmentSize = DefaultSegmentSize;
         private int serverDelayMs = 0;
         private bool posted = false;
+        private bool postFailed = false;
 
         public FileSender()
         {
@@ -121,6 +122,7 @@ namespace MA.Model.Network
         private bool Post(string postData, bool wantUpdateProgress)
         {
             string reply;
+            posted = true;
             try
             {
                 reply = DoPost("a=" + postData + GetPostRequestUserInfo(), wantUpdateProgress);
@@ -128,11 +130,11 @@ namespace MA.Model.Network
             catch (WebException e)
             {
                 LastErrorResponse = e.Message;
+                postFailed = true;
                 if (OnConnectionErrorShouldRetry(e))
                     return Post(postData, wantUpdateProgress);
                 return false;
             }
-            posted = true;
             response = ParseResponse(reply);
             string value;
             int delay;
@@ -153,7 +155,8 @@ namespace MA.Model.Network
 
         /// <summary>
         /// After a post, waits what the service asked for or what the speed setting asks for,
-        /// whichever is longer; an Abort ends the wait.
+        /// whichever is longer, and at least the retry pause after a post that failed; an Abort
+        /// ends the wait.
         /// </summary>
         public void WaitDelay()
         {
@@ -162,7 +165,7 @@ namespace MA.Model.Network
             int level = Configuration.Instance.ThrottleManual;
             if (level < 0 || level >= ThrottleDelayMs.Length)
                 level = InactiveTimer.Instance.IdleTimeSeconds > IdleSecondsForFullSpeed ? ThrottleDelayMs.Length - 1 : ThrottleAutomaticLevel;
-            int delay = Math.Max(serverDelayMs, ThrottleDelayMs[level]);
+            int delay = Math.Max(Math.Max(serverDelayMs, ThrottleDelayMs[level]), postFailed ? BuildConfiguration.InactivitySleepTime : 0);
             for (int waited = 0; waited < delay && !requestAborted; waited += 50)
                 Thread.Sleep(50);
         }
