@@ -472,6 +472,7 @@ namespace MA
             Program.ExecuteCommandLineCommands();
 
             LaunchBackup(programStartup, forceStartImmediately);
+            CheckLoginState();
             CheckNewVersion(true, false, Model.Network.CheckNewVersionOrigin.BramevioStarted);
         }
 

@@ -12,7 +12,8 @@ namespace MA.Model.Network
     /// Sends one file to the service. It first asks whether the service already has the file (by
     /// its path and MemoID); if not, it posts the file in segments, in order, as URL-safe Base64.
     /// Each reply carries resp (0 go on, 1 done or already there, 2 refused with err and reason),
-    /// and may carry segsize and delay (milliseconds to wait before the next post).
+    /// and may carry segsize and delay (milliseconds to wait before the next post). A refusal of
+    /// the account has the program find out what is wrong with it and report it.
     /// </summary>
     class FileSender : WebserviceRequestPoster
     {
@@ -150,6 +151,9 @@ namespace MA.Model.Network
             response.TryGetValue(ServerResponseParameter.ErrorResponse, out errorResponseCode);
             ResultCode refusal;
             resultCode = Enum.TryParse(errorResponseCode, out refusal) ? refusal : ResultCode.ErrNetUploadRejectUploadServerException;
+            BramevioApplication application = BramevioApplication.Instance;
+            if (resultCode == ResultCode.ErrNetUploadReject_FileNoAuthorUploadError && application.OnAccountProblemMustCheckNature != null)
+                application.OnAccountProblem(application.OnAccountProblemMustCheckNature());
             return false;
         }
 
