@@ -206,9 +206,10 @@ namespace MA
         {
             while (queue.PollTopOfStackByScore() != null)
             {
-                foreach (BackupFileInfo fileInfo in FilesToBackup())
+                BackupFileInfo fileInfo;
+                for (int i = 0; (fileInfo = queue.GetItemByOrder(i)) != null; i++)
                 {
-                    if (fileIOErrorPolicy.CheckFileLastIOError(fileInfo, sleeper))
+                    if (NeedsBackup(fileInfo) && fileIOErrorPolicy.CheckFileLastIOError(fileInfo, sleeper))
                         return fileInfo;
                 }
                 sleeper.Sleep(BuildConfiguration.InactivitySleepTime);
