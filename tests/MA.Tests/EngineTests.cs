@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows.Forms;
 using MA.Model;
+using MA.UI;
 using Xunit;
 
 namespace MA.Tests
@@ -92,6 +95,75 @@ namespace MA.Tests
             Assert.Equal(1, engine.NumFilesEverBackedUp);
             Assert.True(engine.FindFile(PathOf("holiday.jpg")).WasEverBackedUp());
             Assert.NotNull(engine.FindFile(PathOf("docs", "report.doc")));
+        }
+
+        /// <summary>
+        /// Configuration from the main window, as the user uses it: the docs folder unchecked in
+        /// the wizard, then Finish.
+        /// </summary>
+        [Fact]
+        public void FolderUncheckedInConfigurationLeavesTheQueueAtOnce()
+        {
+            BackupQueueManager engine = BackupQueueManager.Instance;
+            long documents = -1;
+            IAsyncResult configured = program.Controller.mainForm.BeginInvoke(new MethodInvoker(delegate
+            {
+                program.Controller.OpenWizard(false);
+                documents = engine.GetFileClassCount(FileClass.Documents);
+            }));
+            Assert.True(ProgramFixture.WaitFor(delegate
+            {
+                return program.OnUI(delegate
+                {
+                    foreach (Form form in Application.OpenForms)
+                    {
+                        TreeNode[] docs = form is Wizard ? ((TreeView)form.Controls.Find("treeFolders", true)[0]).Nodes.Find(PathOf("docs"), true) : new TreeNode[0];
+                        if (docs.Length == 0)
+                            continue;
+                        docs[0].Checked = false;
+                        ((Button)form.Controls.Find("buttonNext", true)[0]).PerformClick();
+                        return true;
+                    }
+                    return false;
+                });
+            }, 10), "no wizard showed the docs folder");
+            Assert.True(configured.AsyncWaitHandle.WaitOne(30000));
+            Assert.Contains(PathOf("docs"), Configuration.Instance.ExcludeFolders);
+            Assert.Equal(0, documents);
+            Assert.Null(engine.FindFile(PathOf("docs", "report.doc")));
+            Assert.NotNull(engine.FindFile(PathOf("holiday.jpg")));
+        }
+
+        /// <summary>
+        /// Exit before the full launch: the start only did the light initialization, so the queue
+        /// it would save was never loaded.
+        /// </summary>
+        [Fact]
+        public void ExitBeforeTheFullLaunchLeavesTheSavedQueue()
+        {
+            string saved = Path.Combine(Configuration.UserDataFolder, "backupQueue.dat");
+            BackupQueueManager.Instance.OnClose();
+            BackupQueueManager.Instance.Initialize(true, false);
+            byte[] before = File.ReadAllBytes(saved);
+
+            BackupQueueManager started = (BackupQueueManager)Activator.CreateInstance(typeof(BackupQueueManager), true);
+            started.Initialize(false, false);
+            started.OnClose();
+            Assert.Equal(before, File.ReadAllBytes(saved));
+        }
+
+        /// <summary>
+        /// Options, Restart backup, Yes: the queue is forgotten and the chosen folders are crawled
+        /// again, by the engine that the restart launches.
+        /// </summary>
+        [Fact]
+        public void RestartBackupCrawlsTheChosenFoldersAgain()
+        {
+            BackupQueueManager engine = BackupQueueManager.Instance;
+            IAsyncResult restarted = program.Controller.mainForm.BeginInvoke(new MethodInvoker(program.Controller.RestartBackup));
+            Assert.True(ProgramFixture.WaitFor(delegate { return program.AnswerMessageBox(DialogResult.Yes) != null; }, 10));
+            Assert.True(restarted.AsyncWaitHandle.WaitOne(30000));
+            Assert.True(ProgramFixture.WaitFor(delegate { return engine.NumFiles == 3 && !engine.IsCrawling; }, 30), "queued after the restart: " + engine.NumFiles);
         }
 
         [Fact]

@@ -62,6 +62,25 @@ namespace MA.Tests
             return (T)Controller.mainForm.Invoke(function);
         }
 
+        /// <summary>
+        /// Answers the message box on screen (on the thread that shows it) and returns its text;
+        /// null while there is none.
+        /// </summary>
+        public string AnswerMessageBox(DialogResult answer)
+        {
+            return OnUI(delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.GetType().Name != "MessageBoxForm")
+                        continue;
+                    form.BeginInvoke(new MethodInvoker(delegate { form.DialogResult = answer; }));
+                    return Field<string>(form, "msgbox_text");
+                }
+                return null;
+            });
+        }
+
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);

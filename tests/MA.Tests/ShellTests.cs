@@ -78,20 +78,7 @@ namespace MA.Tests
             File.WriteAllText(path, "not queued");
             program.Controller.mainForm.BeginInvoke(new MethodInvoker(delegate { SendFromShell("fileInfo", path); }));
             string shown = null;
-            Assert.True(ProgramFixture.WaitFor(delegate
-            {
-                shown = program.OnUI(delegate
-                {
-                    List<Form> boxes = new List<Form>();
-                    foreach (Form form in Application.OpenForms)
-                        if (form.GetType().Name == "MessageBoxForm")
-                            boxes.Add(form);
-                    foreach (Form box in boxes)
-                        box.Close();
-                    return boxes.Count == 0 ? null : ProgramFixture.Field<string>(boxes[0], "msgbox_text");
-                });
-                return shown != null;
-            }, 10));
+            Assert.True(ProgramFixture.WaitFor(delegate { return (shown = program.AnswerMessageBox(DialogResult.OK)) != null; }, 10));
             Assert.Equal(ResourceText.FileNotInQueue, shown);
         }
 
@@ -116,6 +103,42 @@ namespace MA.Tests
                 Configuration.Instance.PassWord = "secret";
             }
             Assert.Contains(ResourceText.FailedLoginNetworkDown, messages);
+        }
+
+        /// <summary>
+        /// An upload, then the backup found complete by the status watch: its tray balloon (shown
+        /// at most every six hours, so when it last showed is cleared first) is a window made on a
+        /// pool thread. The Account button then waits on the UI thread for the service's token,
+        /// press after press.
+        /// </summary>
+        [Fact]
+        public void AccountButtonReturnsAfterABackupCompleted()
+        {
+            string folder = TestFolders.Fresh("account");
+            string path = Path.Combine(folder, "uploaded.txt");
+            File.WriteAllText(path, "uploaded " + Guid.NewGuid());
+            Configuration.Instance.FoldersToBackup = new BackupFoldersMap { folder };
+            BramevioController controller = program.Controller;
+            ProgramFixture.Field<object>(controller, "notifyIcon").GetType().GetField("timeLastBackupCompletedMessage", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(ProgramFixture.Field<object>(controller, "notifyIcon"), new DateTime());
+            program.OnUI(delegate
+            {
+                BackupQueueManager.Instance.RestartBackup();
+                BackupQueueManager.Instance.UploadNow(path);
+                controller.ToggleActive();
+            });
+            Assert.True(ProgramFixture.WaitFor(delegate
+            {
+                return File.Exists(StandIn.StoredFile("tester", path)) && controller.BackupLog.CurrentStatus == MA.Model.BackupCycle.BackupRunningStatus.Completed;
+            }, 60), "the backup did not complete");
+            for (int i = 0; i < 10; i++)
+            {
+                IAsyncResult pressed = controller.mainForm.BeginInvoke(new MethodInvoker(delegate
+                {
+                    typeof(Form1).GetMethod("toolStripButton4_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller.mainForm, new object[] { null, null });
+                }));
+                Assert.True(pressed.AsyncWaitHandle.WaitOne(3000), "press " + (i + 1) + " did not return");
+            }
         }
 
         [Fact]

@@ -52,11 +52,25 @@ namespace MA.Tests
         {
             if (started)
                 return;
-            Process script = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(RepoRoot, "stubs", "server.sh") + "\" start") { UseShellExecute = false });
+            Run("start");
+            started = true;
+        }
+
+        /// <summary>
+        /// As a user stops it (the service can't be reached); the next Start starts it again.
+        /// </summary>
+        public static void Stop()
+        {
+            Run("stop");
+            started = false;
+        }
+
+        static void Run(string verb)
+        {
+            Process script = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(RepoRoot, "stubs", "server.sh") + "\" " + verb) { UseShellExecute = false });
             script.WaitForExit();
             if (script.ExitCode != 0)
-                throw new InvalidOperationException("the stand-in service did not start");
-            started = true;
+                throw new InvalidOperationException("the stand-in service did not " + verb);
         }
 
         /// <summary>

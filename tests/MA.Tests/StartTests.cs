@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading;
 using MA.Model;
 using MA.UI;
 using MA.Utility;
@@ -42,22 +44,15 @@ namespace MA.Tests
         }
 
         /// <summary>
-        /// The program started as the shell extension starts it, with its own user data (the saved
-        /// configuration and the trust of the stand-in's certificate): the file ends up at the
-        /// stand-in.
+        /// A second program, started as the user starts it, with its own user data: the saved
+        /// configuration of the tests' account and the trust of the stand-in's certificate.
         /// </summary>
-        [Fact]
-        public void StartWithSendFileUploadsThatFile()
+        static Process StartProgram(string home, string arguments)
         {
-            string folder = TestFolders.Fresh("commandline");
-            string path = Path.Combine(folder, "sent from the shell.txt");
-            File.WriteAllText(path, "sent " + Guid.NewGuid());
-            string home = TestFolders.Fresh("commandline-home");
             string userData = Path.Combine(home, "Bramevio");
             Directory.CreateDirectory(userData);
             Configuration.Instance.UserName = "tester";
             Configuration.Instance.PassWord = "secret";
-            Configuration.Instance.FoldersToBackup = new BackupFoldersMap();
             Configuration.Instance.Serialize();
             File.Copy(Path.Combine(Configuration.UserDataFolder, "configuration.dat"), Path.Combine(userData, "configuration.dat"));
             CopyFolder(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono"), Path.Combine(home, ".mono"));
@@ -65,17 +60,60 @@ namespace MA.Tests
             string config = Path.Combine(output, "MA.exe.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("<value></value>", "<value>localhost/</value>"));
 
-            ProcessStartInfo start = new ProcessStartInfo("mono", "MA.exe sendFile \"" + path + "\"");
+            ProcessStartInfo start = new ProcessStartInfo("mono", "MA.exe " + arguments);
             start.WorkingDirectory = output;
             start.UseShellExecute = false;
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
             start.EnvironmentVariables["PATH"] = Path.Combine(StandIn.RepoRoot, "stubs", "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
-            using (Process child = Process.Start(start))
+            return Process.Start(start);
+        }
+
+        /// <summary>
+        /// The program started as the shell extension starts it: the file ends up at the stand-in.
+        /// </summary>
+        [Fact]
+        public void StartWithSendFileUploadsThatFile()
+        {
+            string folder = TestFolders.Fresh("commandline");
+            string path = Path.Combine(folder, "sent from the shell.txt");
+            File.WriteAllText(path, "sent " + Guid.NewGuid());
+            Configuration.Instance.FoldersToBackup = new BackupFoldersMap();
+            using (Process child = StartProgram(TestFolders.Fresh("commandline-home"), "sendFile \"" + path + "\""))
             {
                 string stored = StandIn.StoredFile("tester", path);
                 bool uploaded = ProgramFixture.WaitFor(delegate { return File.Exists(stored) && File.ReadAllText(stored) == File.ReadAllText(path); }, 60);
                 child.Kill();
                 Assert.True(uploaded, "the stand-in did not get " + path);
+            }
+        }
+
+        /// <summary>
+        /// The last exit left a backup running with a file waiting: the next start, not yet the full
+        /// launch, goes on while the status watch ticks.
+        /// </summary>
+        [Fact]
+        public void StartAfterAnExitDuringABackupKeepsRunning()
+        {
+            string folder = TestFolders.Fresh("pending");
+            string path = Path.Combine(folder, "pending.doc");
+            File.WriteAllText(path, "pending");
+            Configuration.Instance.FoldersToBackup = new BackupFoldersMap { folder };
+            string home = TestFolders.Fresh("pending-home");
+            string userData = Path.Combine(home, "Bramevio");
+            Directory.CreateDirectory(userData);
+            BackupLog log = new BackupLog();
+            log.BackupBegun();
+            Serializer<List<BackupCycle>>.Serialize(log.BackupCycles, Path.Combine(userData, "backupResultsLog.dat"));
+            BackupQueueSignalled queue = new BackupQueueSignalled();
+            queue.Add(new BackupFileInfo { path = path, size = 7, lastModified = File.GetLastWriteTime(path), score = 1 });
+            queue.Serialize(Path.Combine(userData, "backupQueue.dat"), false);
+            using (Process child = StartProgram(home, ""))
+            {
+                Thread.Sleep(6000);
+                bool running = !child.HasExited;
+                if (running)
+                    child.Kill();
+                Assert.True(running, "the program ended at its start");
             }
         }
 

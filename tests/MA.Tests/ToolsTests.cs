@@ -103,6 +103,24 @@ namespace MA.Tests
         }
 
         [Fact]
+        public void VersionCheckAskedWhileTheServiceIsDownSaysItWasNotReached()
+        {
+            StandIn.Stop();
+            try
+            {
+                ClickMenu("cheToolStripMenuItem_Click");
+                string shown = null;
+                Assert.True(ProgramFixture.WaitFor(delegate { return (shown = program.AnswerMessageBox(DialogResult.OK)) != null; }, 30));
+                Assert.Equal(EventLog.GetResultCodeString(ResultCode.NoInternet, ErrorLevel.Yellow), shown);
+                Assert.True(ProgramFixture.WaitFor(delegate { return program.AnswerMessageBox(DialogResult.OK) == null; }, 10));
+            }
+            finally
+            {
+                StandIn.Start();
+            }
+        }
+
+        [Fact]
         public void ScheduleRoundTripsThroughTheConfiguration()
         {
             program.OnUI(delegate

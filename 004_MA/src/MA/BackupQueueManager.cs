@@ -27,6 +27,11 @@ namespace MA
         private FileErrorPolicy fileIOErrorPolicy = new FileErrorPolicy();
         private System.Threading.Timer statusWatch;
         private bool paused;
+        /// <summary>
+        /// Set by the full launch, which loads the saved queue: before it the status watch judges
+        /// nothing and an exit leaves the saved queue as it was.
+        /// </summary>
+        private bool savedQueueLoaded;
         private string timeToFinish = "";
 
         public bool Aborting;
@@ -80,7 +85,8 @@ namespace MA
 
         /// <summary>
         /// Sets up the excluded folders, loads the saved queue into the live one when asked and
-        /// starts a new crawler. With showUI the user is looking, so the crawler may start at once.
+        /// (re)starts the crawler, which keeps a pass asked of it before. With showUI the user is
+        /// looking, so the crawler may start at once.
         /// </summary>
         public void Initialize(bool doDeserialize, bool showUI)
         {
@@ -89,7 +95,9 @@ namespace MA
             FilesToBackupSelectionPolicy.SetupExcludedFolders();
             if (doDeserialize && File.Exists(QueueFile))
                 queue.Deserialize(QueueFile, 0);
-            crawler = new Crawler(this);
+            savedQueueLoaded |= doDeserialize;
+            if (crawler == null)
+                crawler = new Crawler(this);
             if (showUI)
                 crawler.AllowToStartNowWithoutWaiting();
             crawler.Start();
@@ -104,13 +112,14 @@ namespace MA
             statusWatch = null;
             if (crawler != null)
                 crawler.Abort();
-            queue.Serialize(QueueFile, false);
+            if (savedQueueLoaded)
+                queue.Serialize(QueueFile, false);
         }
 
         private void WatchBackupStatus(object state)
         {
             BramevioController controller = BramevioController.Instance;
-            if (BackupStatusWatchSuspendRef > 0 || controller == null)
+            if (BackupStatusWatchSuspendRef > 0 || controller == null || !savedQueueLoaded || controller.FileDispatcher == null)
                 return;
             lock (this)
             {
@@ -317,6 +326,7 @@ namespace MA
         /// </summary>
         public void ValidateBackup()
         {
+            FilesToBackupSelectionPolicy.SetupExcludedFolders();
             queue.ValidateAllFiles(delegate(string path)
             {
                 return File.Exists(path) && selectionPolicy.IsToBackup(path);

@@ -68,6 +68,11 @@ namespace MA
 
         public BramevioController()
         {
+            // A window made off the UI thread (the tray balloon of a backup that the status watch
+            // found complete) would leave a WindowsFormsSynchronizationContext on that pool thread.
+            // Mono's HttpWebRequest continuations that run there then post to the UI thread, which
+            // waits for them in a synchronous GetResponse (the Account and Search buttons).
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             // Handlers are wired before SetupBackup, so events raised during startup already reach
             // this controller.
             BramevioApplication.Instance.OnConfigurationAdvancedChanged += new BramevioApplication.VoidDelegate(SetupHotkey);

@@ -26,6 +26,10 @@ namespace MA.Model.Network
 
         private string downloadURL = "";
         private bool forcedUpgrade;
+        /// <summary>
+        /// The post failed: the service was not reached, which is no answer about the version.
+        /// </summary>
+        private bool unreachable;
 
         public CheckNewVersion()
         {
@@ -54,13 +58,14 @@ namespace MA.Model.Network
             }
             else if (ForceCheck)
             {
-                MessageBox.Show(ResourceText.NoNewVersion, ResourceText.ProgramName);
+                MessageBox.Show(unreachable ? EventLog.GetResultCodeString(ResultCode.NoInternet, ErrorLevel.Yellow) : ResourceText.NoNewVersion, ResourceText.ProgramName);
             }
             Dispose();
         }
 
         /// <summary>
-        /// True when the service offers a build newer than this one.
+        /// True when the service offers a build newer than this one; false also when it could not be
+        /// reached.
         /// </summary>
         internal bool FetchUpdate()
         {
@@ -72,6 +77,7 @@ namespace MA.Model.Network
             catch (WebException e)
             {
                 Logger.Instance.log("Error checking for a new version: " + e.Message);
+                unreachable = true;
                 return false;
             }
             int newestBuild;
