@@ -119,8 +119,8 @@ namespace MA.Tests
             File.WriteAllText(path, "uploaded " + Guid.NewGuid());
             Configuration.Instance.FoldersToBackup = new BackupFoldersMap { folder };
             BramevioController controller = program.Controller;
-            ProgramFixture.Field<object>(controller, "notifyIcon").GetType().GetField("timeLastBackupCompletedMessage", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(ProgramFixture.Field<object>(controller, "notifyIcon"), new DateTime());
+            object notifyIcon = ProgramFixture.Field<object>(controller, "notifyIcon");
+            notifyIcon.GetType().GetField("timeLastBackupCompletedMessage", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(notifyIcon, new DateTime());
             program.OnUI(delegate
             {
                 BackupQueueManager.Instance.RestartBackup();
