@@ -154,7 +154,8 @@ namespace MA.Tests
 
         /// <summary>
         /// Options, Restart backup, Yes: the queue is forgotten and the chosen folders are crawled
-        /// again, by the engine that the restart launches.
+        /// again, by the engine that the restart launches; the window's status says it runs before
+        /// any file has a result.
         /// </summary>
         [Fact]
         public void RestartBackupCrawlsTheChosenFoldersAgain()
@@ -163,6 +164,11 @@ namespace MA.Tests
             IAsyncResult restarted = program.Controller.mainForm.BeginInvoke(new MethodInvoker(program.Controller.RestartBackup));
             Assert.True(ProgramFixture.WaitFor(delegate { return program.AnswerMessageBox(DialogResult.Yes) != null; }, 10));
             Assert.True(restarted.AsyncWaitHandle.WaitOne(30000));
+            Assert.Equal(ResourceText.BackupInProgress, program.OnUI(delegate
+            {
+                typeof(Form1).GetMethod("timerRefreshBackupStatus_Tick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(program.Controller.mainForm, new object[] { null, null });
+                return ProgramFixture.Field<Label>(program.Controller.mainForm, "label1").Text;
+            }));
             Assert.True(ProgramFixture.WaitFor(delegate { return engine.NumFiles == 3 && !engine.IsCrawling; }, 30), "queued after the restart: " + engine.NumFiles);
         }
 

@@ -920,6 +920,11 @@ namespace MA
             {
                 uiStatus.StatusComplete();
             }
+            else if (BramevioController.Instance.IsActive() && !uiStatus.errorVisible)
+            {
+                // A cycle runs or starts (Run, Restart backup), also before any file has a result.
+                uiStatus.StatusInProgress();
+            }
             UpdateUIStatus();
 
             progressBarDocs.Value = BackupQueueManager.Instance.GetBackupProgress(FileClass.Documents);
