@@ -153,22 +153,25 @@ namespace MA.Tests
         }
 
         /// <summary>
-        /// Options, Restart backup, Yes: the queue is forgotten and the chosen folders are crawled
-        /// again, by the engine that the restart launches; the window's status says it runs before
-        /// any file has a result.
+        /// Options, Restart backup, Yes, while the backup runs: the queue is forgotten and the chosen
+        /// folders are crawled again, by the engine that the restart launches; the window's status,
+        /// Suspended while it restarts, says it runs before any file has a result.
         /// </summary>
         [Fact]
         public void RestartBackupCrawlsTheChosenFoldersAgain()
         {
             BackupQueueManager engine = BackupQueueManager.Instance;
-            IAsyncResult restarted = program.Controller.mainForm.BeginInvoke(new MethodInvoker(program.Controller.RestartBackup));
+            string status = null;
+            program.OnUI(delegate { program.Controller.ToggleActive(); });
+            IAsyncResult restarted = program.Controller.mainForm.BeginInvoke(new MethodInvoker(delegate
+            {
+                program.Controller.RestartBackup();
+                typeof(Form1).GetMethod("timerRefreshBackupStatus_Tick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(program.Controller.mainForm, new object[] { null, null });
+                status = ProgramFixture.Field<Label>(program.Controller.mainForm, "label1").Text;
+            }));
             Assert.True(ProgramFixture.WaitFor(delegate { return program.AnswerMessageBox(DialogResult.Yes) != null; }, 10));
             Assert.True(restarted.AsyncWaitHandle.WaitOne(30000));
-            Assert.Equal(ResourceText.BackupInProgress, program.OnUI(delegate
-            {
-                typeof(Form1).GetMethod("timerRefreshBackupStatus_Tick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(program.Controller.mainForm, new object[] { null, null });
-                return ProgramFixture.Field<Label>(program.Controller.mainForm, "label1").Text;
-            }));
+            Assert.Equal(ResourceText.BackupInProgress, status);
             Assert.True(ProgramFixture.WaitFor(delegate { return engine.NumFiles == 3 && !engine.IsCrawling; }, 30), "queued after the restart: " + engine.NumFiles);
         }
 

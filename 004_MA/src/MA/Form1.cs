@@ -920,9 +920,9 @@ namespace MA
             {
                 uiStatus.StatusComplete();
             }
-            else if (BramevioController.Instance.IsActive() && !uiStatus.errorVisible)
+            else if (BramevioController.Instance.IsActive() && uiStatus.statusText == ResourceText.Suspended)
             {
-                // A cycle runs or starts (Run, Restart backup), also before any file has a result.
+                // Active again (Run, Restart backup) before any file has a result.
                 uiStatus.StatusInProgress();
             }
             UpdateUIStatus();
