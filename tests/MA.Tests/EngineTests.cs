@@ -166,7 +166,7 @@ namespace MA.Tests
             IAsyncResult restarted = program.Controller.mainForm.BeginInvoke(new MethodInvoker(delegate
             {
                 program.Controller.RestartBackup();
-                typeof(Form1).GetMethod("timerRefreshBackupStatus_Tick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(program.Controller.mainForm, new object[] { null, null });
+                program.CallHandler("timerRefreshBackupStatus_Tick");
                 status = ProgramFixture.Field<Label>(program.Controller.mainForm, "label1").Text;
             }));
             Assert.True(ProgramFixture.WaitFor(delegate { return program.AnswerMessageBox(DialogResult.Yes) != null; }, 10));

@@ -81,6 +81,15 @@ namespace MA.Tests
             });
         }
 
+        /// <summary>
+        /// Calls a handler of the main window as its button or menu item does, on the calling
+        /// thread.
+        /// </summary>
+        public void CallHandler(string handler)
+        {
+            typeof(Form1).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Controller.mainForm, new object[] { null, null });
+        }
+
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);

@@ -93,8 +93,7 @@ namespace MA.Tests
             {
                 program.OnUI(delegate
                 {
-                    typeof(Form1).GetMethod("toolStripButtonSearch_Click", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Invoke(program.Controller.mainForm, new object[] { null, null });
+                    program.CallHandler("toolStripButtonSearch_Click");
                 });
             }
             finally
@@ -135,7 +134,7 @@ namespace MA.Tests
             {
                 IAsyncResult pressed = controller.mainForm.BeginInvoke(new MethodInvoker(delegate
                 {
-                    typeof(Form1).GetMethod("toolStripButton4_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller.mainForm, new object[] { null, null });
+                    program.CallHandler("toolStripButton4_Click");
                 }));
                 Assert.True(pressed.AsyncWaitHandle.WaitOne(3000), "press " + (i + 1) + " did not return");
             }

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using MA.Model;
 using MA.Model.Network;
@@ -42,11 +41,6 @@ namespace MA.Tests
             engine.PushAtTheEnd(success, true);
         }
 
-        void ClickMenu(string handler)
-        {
-            typeof(Form1).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(program.Controller.mainForm, new object[] { null, null });
-        }
-
         static ListView FindList(string name)
         {
             foreach (Form form in Application.OpenForms)
@@ -63,7 +57,7 @@ namespace MA.Tests
         {
             string rows = program.OnUI(delegate
             {
-                ClickMenu("showFailuresReportToolStripMenuItem_Click");
+                program.CallHandler("showFailuresReportToolStripMenuItem_Click");
                 string text = "";
                 foreach (ListViewItem item in FindList("listFailures").Items)
                     text += item.SubItems[0].Text + "=" + item.SubItems[1].Text + ";";
@@ -77,7 +71,7 @@ namespace MA.Tests
         {
             string before = program.OnUI(delegate
             {
-                ClickMenu("toolStripMenuItemStatistics_Click");
+                program.CallHandler("toolStripMenuItemStatistics_Click");
                 return FindList("listStatistics").Items[0].SubItems[1].Text;
             });
             Assert.Equal("1/2", before);
@@ -108,7 +102,7 @@ namespace MA.Tests
             StandIn.Stop();
             try
             {
-                ClickMenu("cheToolStripMenuItem_Click");
+                program.CallHandler("cheToolStripMenuItem_Click");
                 string shown = null;
                 Assert.True(ProgramFixture.WaitFor(delegate { return (shown = program.AnswerMessageBox(DialogResult.OK)) != null; }, 30));
                 Assert.Equal(EventLog.GetResultCodeString(ResultCode.NoInternet, ErrorLevel.Yellow), shown);
