@@ -66,10 +66,14 @@ namespace MA
                     // AppendText creates the file if it is missing, so a fresh file follows a
                     // successful rotation.
                     StreamWriter logStreamWriter = File.AppendText(path);
-
-                    logStreamWriter.WriteLine(DateTime.Today.Date.ToShortDateString() + " " + logstring);
-                    
-                    logStreamWriter.Close();
+                    try
+                    {
+                        logStreamWriter.WriteLine(DateTime.Today.Date.ToShortDateString() + " " + logstring);
+                    }
+                    finally
+                    {
+                        logStreamWriter.Close();
+                    }
                 }
             }
             catch (IOException)

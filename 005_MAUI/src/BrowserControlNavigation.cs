@@ -104,7 +104,7 @@ namespace MA.UI
             UTF8Encoding encoding = new UTF8Encoding();
             // urlData is sent as its UTF-8 bytes, unchanged.
             byte[] post = encoding.GetBytes(urlData);
-            webControl.Navigate(url, "", post, "Content-Type: application/x-www-form-urlencoded\n\r");
+            webControl.Navigate(url, "", post, "Content-Type: application/x-www-form-urlencoded\r\n");
         }
     }
 }

@@ -14,7 +14,7 @@
 //   POST /apps.cloudstore.example/b/               a=gen         new unpaid card for the purchase page
 //   POST /apps.cloudstore.example?checknewversion  a=ver         newest build
 //   GET  /apps.cloudstore.example/checkconn.html                 200 (over plain HTTP too)
-//   GET  /apps.cloudstore.example/l/l1.php?u=&p=                 token for the web pages
+//   POST /apps.cloudstore.example/l/l1.php         u, p          token for the web pages
 //   GET or POST any other /apps.cloudstore.example/...           a small HTML page of what was asked
 //   POST /_test/account (un, pw, paid, expired)  /_test/card (code, paid)  /_test/version (build,
 //        url, action): for tests only, the program never calls them; nothing else makes anything paid.
@@ -146,7 +146,7 @@ class Service
                 if (path == Apps && post && a == "ver") return Lines("resp", latest.Build.ToString(), "url", latest.Url,
                     "action", latest.Action == "" ? null : latest.Action);
                 if (path == Apps + "/checkconn.html") return new Reply(200, "text/html", "<html><body>OK</body></html>\n");
-                if (path == Apps + "/l/l1.php") return Token(p);
+                if (path == Apps + "/l/l1.php" && post) return Token(p);
                 if (path == "/_test/account" && post) return TestAccount(p);
                 if (path == "/_test/card" && post) return Lines("resp", "1", "scratchcode", NewCard("test", Flag(Get(p, "paid")), null, Get(p, "code")));
                 if (path == "/_test/version" && post) return TestVersion(p);

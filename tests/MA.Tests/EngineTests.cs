@@ -173,6 +173,24 @@ namespace MA.Tests
             Assert.True(restarted.AsyncWaitHandle.WaitOne(30000));
             Assert.Equal(ResourceText.BackupInProgress, status);
             Assert.True(ProgramFixture.WaitFor(delegate { return engine.NumFiles == 3 && !engine.IsCrawling; }, 30), "queued after the restart: " + engine.NumFiles);
+            object runningState = ProgramFixture.Field<object>(program.Controller, "runningStateManager");
+            Assert.Single(ProgramFixture.Field<Delegate>(runningState, "OnStateChanged").GetInvocationList());
+        }
+
+        /// <summary>
+        /// A folder that the file system monitor reports changed is crawled again; that pass is
+        /// not the full crawl whose end dates the next one.
+        /// </summary>
+        [Fact]
+        public void ChangedFolderIsCrawledWithoutCountingAsAFullCrawl()
+        {
+            BackupQueueManager engine = BackupQueueManager.Instance;
+            DateTime finished = DateTime.Now;
+            Configuration.Instance.BackupStatistics.dateCrawlingLastFinished = finished;
+            File.WriteAllText(PathOf("docs", "changed.doc"), "changed");
+            Assert.True(engine.Crawler.CrawlFolderThatChanged(PathOf("docs"), true));
+            Assert.True(ProgramFixture.WaitFor(delegate { return engine.FindFile(PathOf("docs", "changed.doc")) != null; }, 30));
+            Assert.False(ProgramFixture.WaitFor(delegate { return Configuration.Instance.BackupStatistics.dateCrawlingLastFinished != finished; }, 5));
         }
 
         [Fact]

@@ -44,6 +44,24 @@ namespace MA.Tests
         }
 
         [Fact]
+        public void PermanentFailuresLeaveExcludedFilesQueuedUnlessAskedFor()
+        {
+            string sep = Path.DirectorySeparatorChar.ToString();
+            string failedPath = sep + "data" + sep + "failed.doc", excludedPath = sep + "data" + sep + "excluded.doc";
+            BackupQueueSignalled queue = new BackupQueueSignalled();
+            BackupFileInfo failed = File(failedPath, 5);
+            failed.lastResultCode = ResultCode.ErrNetTransfer;
+            BackupFileInfo excluded = File(excludedPath, 3);
+            excluded.ExcludeFromBackup = true;
+            queue.Add(failed);
+            queue.Add(excluded);
+
+            Assert.Equal(failedPath, Assert.Single(queue.GetAndRemovePermanentFailures(false)).path);
+            Assert.NotNull(queue.Contains(excludedPath));
+            Assert.Equal(excludedPath, Assert.Single(queue.GetAndRemovePermanentFailures(true)).path);
+        }
+
+        [Fact]
         public void RecentlyChangedDocumentScoresAboveAnOldPicture()
         {
             DateTime never = new DateTime();
@@ -61,6 +79,8 @@ namespace MA.Tests
             System.IO.File.WriteAllText(Path.Combine(root, "kept.txt"), "kept");
             System.IO.File.WriteAllText(Path.Combine(root, "private", "skipped.txt"), "skipped");
             System.IO.File.WriteAllText(Path.Combine(root, "scratch.tmp"), "temporary");
+            Directory.CreateDirectory(Path.Combine(root, "WReports"));
+            System.IO.File.WriteAllText(Path.Combine(root, "WReports", "letter.doc"), "letter");
             Configuration.Instance.FoldersToBackup = new BackupFoldersMap { root };
             Configuration.Instance.ExcludeFolders = new BackupFoldersMap { Path.Combine(root, "private") };
             FilesToBackupSelectionPolicy.SetupExcludedFolders();
@@ -69,6 +89,49 @@ namespace MA.Tests
             Assert.True(policy.IsToBackup(Path.Combine(root, "kept.txt")));
             Assert.False(policy.IsToBackup(Path.Combine(root, "private", "skipped.txt")));
             Assert.False(policy.IsToBackup(Path.Combine(root, "scratch.tmp")));
+            Assert.True(policy.IsToBackup(Path.Combine(root, "WReports", "letter.doc")));
+        }
+
+        [Fact]
+        public void PathRulesKeepTheNetworkPrefixAndASeparatorBoundary()
+        {
+            Assert.Equal(@"\\server\share\folder", FileSystemUtils.StandardizePath(@"\\server\share\\folder"));
+            string data = Path.Combine(TestFolders.Root, "data");
+            Assert.True(FileSystemUtils.IsPathInsideFolderOrSame(data, data));
+            Assert.True(FileSystemUtils.IsPathInsideFolderOrSame(Path.Combine(data, "a.doc"), data));
+            Assert.False(FileSystemUtils.IsPathInsideFolderOrSame(data + "base", data));
+        }
+
+        public class Holder : MA.Utility.ClonableObject
+        {
+            public string name;
+            public List<Holder> children = new List<Holder>();
+            public Dictionary<string, Holder> byName = new Dictionary<string, Holder>();
+        }
+
+        /// <summary>
+        /// A null text, and a list and a dictionary that are not cloneable themselves, holding
+        /// cloneable items and nulls: the copy has collections and items of its own.
+        /// </summary>
+        [Fact]
+        public void CloneCopiesNullsAndCollectionsOfItsOwn()
+        {
+            Holder source = new Holder();
+            source.children.Add(new Holder { name = "child" });
+            source.children.Add(null);
+            source.byName["value"] = new Holder { name = "value" };
+            source.byName["none"] = null;
+
+            Holder copy = (Holder)source.Clone();
+            Assert.Null(copy.name);
+            Assert.NotSame(source.children, copy.children);
+            Assert.NotSame(source.children[0], copy.children[0]);
+            Assert.Equal("child", copy.children[0].name);
+            Assert.Null(copy.children[1]);
+            Assert.NotSame(source.byName, copy.byName);
+            Assert.NotSame(source.byName["value"], copy.byName["value"]);
+            Assert.Equal("value", copy.byName["value"].name);
+            Assert.Null(copy.byName["none"]);
         }
 
         [Fact]

@@ -82,6 +82,10 @@ namespace MA.Tests
             Assert.Equal(ResourceText.FileNotInQueue, shown);
         }
 
+        /// <summary>
+        /// The token is asked with the login in a POST: a wrong password gets none and is
+        /// reported, the right one gets it.
+        /// </summary>
         [Fact]
         public void SearchWithoutATokenReportsTheError()
         {
@@ -95,13 +99,20 @@ namespace MA.Tests
                 {
                     program.CallHandler("toolStripButtonSearch_Click");
                 });
+                Assert.Contains(ResourceText.FailedLoginNetworkDown, messages);
+                messages.Clear();
+                Configuration.Instance.PassWord = "secret";
+                program.OnUI(delegate
+                {
+                    program.CallHandler("toolStripButtonSearch_Click");
+                });
             }
             finally
             {
                 ResultLog.Instance.OnMessagePosted -= collect;
                 Configuration.Instance.PassWord = "secret";
             }
-            Assert.Contains(ResourceText.FailedLoginNetworkDown, messages);
+            Assert.DoesNotContain(ResourceText.FailedLoginNetworkDown, messages);
         }
 
         /// <summary>

@@ -127,6 +127,20 @@ namespace MA.Tests
         }
 
         [Fact]
+        public void TrayMenuComesBackAfterNotificationsWereMutedTwice()
+        {
+            System.Windows.Forms.ContextMenu menu = program.OnUI(delegate
+            {
+                MA.UI.NotifyIcon tray = ProgramFixture.Field<MA.UI.NotifyIcon>(program.Controller, "notifyIcon");
+                tray.NotificationsActive = false;
+                tray.NotificationsActive = false;
+                tray.NotificationsActive = true;
+                return ProgramFixture.Field<System.Windows.Forms.NotifyIcon>(tray, "maNotifyIcon").ContextMenu;
+            });
+            Assert.NotNull(menu);
+        }
+
+        [Fact]
         public void MainWindowStatusFollowsTheResultLog()
         {
             string status = program.OnUI(delegate

@@ -69,6 +69,8 @@ namespace MA.Tests
         [Fact]
         public void StatisticsFollowTheEngineCounts()
         {
+            Assert.Equal(1.5.ToString(".#") + " Kb", MA.Utility.UnitsFormatting.GetFileSizeFormatted(1536));
+            Assert.Equal("1 Mb", MA.Utility.UnitsFormatting.GetFileSizeFormatted(MA.Utility.UnitsFormatting.MbBytes));
             string before = program.OnUI(delegate
             {
                 program.CallHandler("toolStripMenuItemStatistics_Click");
@@ -133,6 +135,35 @@ namespace MA.Tests
             Assert.Equal(10, schedule.startHour);
             Assert.Equal(30, schedule.startMinute);
             Assert.Equal(2, schedule.hoursToRunBackup);
+
+            MELRONIX.Model.ScheduleMode shown = program.OnUI(delegate
+            {
+                MELRONIX.UI.Scheduling dialog = new MELRONIX.UI.Scheduling();
+                dialog.Show();
+                ProgramFixture.Field<ComboBox>(dialog, "comboScheduleMode").SelectedIndex = 4;
+                ProgramFixture.Field<ComboBox>(dialog, "comboBoxDayOfWeekMonth").SelectedIndex = 14;
+                ProgramFixture.Field<Button>(dialog, "button1").PerformClick();
+                MELRONIX.UI.Scheduling reopened = new MELRONIX.UI.Scheduling();
+                MELRONIX.Model.ScheduleMode mode = (MELRONIX.Model.ScheduleMode)ProgramFixture.Field<ComboBox>(reopened, "comboScheduleMode").SelectedIndex;
+                reopened.Dispose();
+                return mode;
+            });
+            Assert.Equal(MELRONIX.Model.ScheduleMode.Monthly, shown);
+            Assert.Equal(14, program.Controller.GetSchedulingInfo().startDayOfTheMonth);
+        }
+
+        /// <summary>
+        /// The live drive's folder shortcut: target.lnk starts with the shell link header, byte for
+        /// byte, 0xC0 and 0x81 included.
+        /// </summary>
+        [Fact]
+        public void FolderShortcutLinkStartsWithTheShellLinkHeader()
+        {
+            string folder = TestFolders.Fresh("shortcut");
+            ZALNENOR.Sharepoint.Utils.CreateSPSShortcut(folder + Path.DirectorySeparatorChar, "http://dav.example", "Site");
+            byte[] link = File.ReadAllBytes(Path.Combine(folder, "Site") + "\\target.lnk");
+            byte[] header = new byte[] { 0x4C, 0, 0, 0, 1, 0x14, 2, 0, 0, 0, 0, 0, 0xC0, 0, 0, 0, 0, 0, 0, 0x46, 0x81 };
+            Assert.Equal(header, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(link, header.Length)));
         }
     }
 }

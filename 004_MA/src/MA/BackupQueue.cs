@@ -263,7 +263,7 @@ namespace MA
             foreach (BackupFileInfo fileInfo in fileList)
             {
                 if (EventLogResultCode.IsResultCodeError(fileInfo.lastResultCode) ||
-                    (fileInfo.ExcludeFromBackup))
+                    (includeExcludedFiles && fileInfo.ExcludeFromBackup))
                 {
                     fileInfo.ExcludeFromBackup = false;
                     list.Add(fileInfo);

@@ -425,8 +425,8 @@ namespace MA
 
         private void SetupBackup(bool programStartup, bool forceStartImmediately)
         {
-            // The catch for a general error shows a message and exits the thread, but execution
-            // still continues to the wizard path below.
+            // The catch for a general error shows a message and ends the program, without the
+            // wizard path below.
             notifyIcon.Create();
             bool configurationNotFound = false;
             try
@@ -447,6 +447,9 @@ namespace MA
                 configurationNotFound = true;
                 MessageBox.Show("Error reading configuration file" + "\n" + e.Message, "Bramevio", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.ExitThread();                
+                // Before Application.Run, ExitThread ends no message loop; Exit posts the quit.
+                Application.Exit();
+                return;
             }
             if (programStartup)
             {
@@ -504,11 +507,11 @@ namespace MA
 
 
         /// <summary>
-        /// Subscribes to OnStateChanged every time it is called, so repeated launches add duplicate
-        /// tray updates.
+        /// Subscribes to OnStateChanged once, however often launches call it.
         /// </summary>
         private void InitializeNotifyIcon(bool silent)
         {
+            runningStateManager.OnStateChanged -= UpdateTrayIconState;
             runningStateManager.OnStateChanged += UpdateTrayIconState;
 
             SetupNotifyIcon(ResourceText.InitializingBackup + "...",NotifyIconMode.Regular);
@@ -543,8 +546,9 @@ namespace MA
 
                 //queue real backup stuff after a delay
                 delayStartTimer = new System.Timers.Timer(BuildConfiguration.DebuggingVeryFastUploading?(15 * 1000):(5 * 60 * 1000));
-                // Fires once only. The handler runs on a thread-pool thread, not on the UI thread.
+                // Fires once only, on the UI thread through the main window.
                 delayStartTimer.AutoReset = false;
+                delayStartTimer.SynchronizingObject = mainForm;
                 delayStartTimer.Elapsed += delayStartTimer_Elapsed;
                 delayStartTimer.Start();
             }
@@ -563,7 +567,9 @@ namespace MA
 
         void delayStartTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            DoLaunch(false);
+            // ShowForm may have launched already while this call waited for the UI thread.
+            if (!initialStartupSequenceCompleted)
+                DoLaunch(false);
         }
 
         #endregion
@@ -870,7 +876,7 @@ namespace MA
                 }
                 catch (Exception) { }
 
-                mainForm.ShowURLInPopup(BuildConfiguration.SenditURL, Configuration.Instance.GetSenditURL() + message + @"&ts=" + ts + @"&cs=" + cs);
+                mainForm.ShowURLInPopup(BuildConfiguration.SenditURL, Configuration.Instance.GetSenditURL() + HttpUtility.UrlEncode(message) + @"&ts=" + ts + @"&cs=" + cs);
             }
             else if (tag.Equals("fileInfo"))
             {
@@ -883,7 +889,7 @@ namespace MA
         }
         public void CheckArchiveStatus(string path)
         {
-            mainForm.ShowURLInPopup(BuildConfiguration.SearchServer + @"results.php", Configuration.Instance.GetUrlFileInfo() + path);            
+            mainForm.ShowURLInPopup(BuildConfiguration.SearchServer + @"results.php", Configuration.Instance.GetUrlFileInfo() + HttpUtility.UrlEncode(path));            
         }
 
         

@@ -67,7 +67,7 @@ namespace MA
             }
 			this.crawlingState.AddOrUnmarkDirectoryAndDescendants(path, boostScore);
 			
-			this.UnblockCrawler();
+			// Not a seeded pass: its end is not recorded as a full crawl.
 			return true;
         }
 
@@ -176,12 +176,12 @@ namespace MA
             TimeSpan timeSpan_LastScanned_and_Now = new System.TimeSpan(DateTime.Now.Subtract(Configuration.Instance.BackupStatistics.dateCrawlingLastFinished).Ticks);
             
             
-            TimeSpan timeSpan_TickCountOffset = new System.TimeSpan(DateTime.Now.Ticks - System.Environment.TickCount);
+            TimeSpan timeSpan_TickCountOffset = TimeSpan.FromMilliseconds((uint)System.Environment.TickCount);
             TimeSpan timeSpan_ProgramUpTime = new System.TimeSpan(DateTime.Now.Ticks - TimeOfProgramStartup.Ticks);
 
-            // All three conditions must hold: the last scan is older than the scan interval, the
-            // program has been up longer than the startup wait, and the tick-count term is past
-            // that wait too.
+            // All three conditions must hold: the last scan is older than the scan interval, and
+            // both the program and the system (the tick count) have been up longer than the
+            // startup wait.
             if ((timeSpan_LastScanned_and_Now.TotalSeconds > ScanTimeSeconds &&
                 timeSpan_ProgramUpTime.TotalSeconds > FSJustStartedWaitForSeconds) &&
                 timeSpan_TickCountOffset.TotalSeconds > FSJustStartedWaitForSeconds)//CrawlerStart Delay

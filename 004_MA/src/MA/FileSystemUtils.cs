@@ -223,9 +223,9 @@ namespace MA
             string pl = path.ToLower ();
             string fl = folder.ToLower ();
 
-            // Unlike IsPathInsideFolder, there is no separator check here, so "c:\database"
-            // matches folder "c:\data".
-            return pl.Equals(fl) || pl.StartsWith (fl);
+            // As in IsPathInsideFolder, a prefix counts only on a separator boundary, so
+            // "c:\database" does not match folder "c:\data".
+            return pl.Equals(fl) || IsPathInsideFolder(pl, fl);
         }
 
 
@@ -240,14 +240,14 @@ namespace MA
             while (true)
             {
                 // A leading "\\" at index 0, as in a UNC prefix, stops the loop. Any other double
-                // backslash makes Replace collapse every pair in the string, the leading one
-                // included.
+                // backslash is collapsed by Replace, which skips the first character so that a
+                // leading pair is kept.
                 int n = path.LastIndexOf("\\\\");
 
                 if (n == -1 || n == 0)
                     break;
 
-                path = path.Replace ("\\\\", "\\");
+                path = path.Substring(0, 1) + path.Substring(1).Replace ("\\\\", "\\");
             }
 
             return path;

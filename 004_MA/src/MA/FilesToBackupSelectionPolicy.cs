@@ -338,14 +338,15 @@ namespace MA
                 }
 
                 #region filter for microsoft office tmp files and open docs
-                // These patterns are case-sensitive and match anywhere in the full path, folders
-                // included. For example, "C:\WRk\a.docx" matches "WR.*?\.doc".
+                // These patterns are case-sensitive and match in the file name alone, not in its
+                // folders. For example, "WRL0001.doc" matches "WR.*?\.doc" and "C:\WRk\a.docx"
+                // does not.
                 System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex("WR.*?\\.doc");
-                if (r.IsMatch(fn)) return false;
+                if (r.IsMatch(fi.Name)) return false;
                 r = new System.Text.RegularExpressions.Regex("WR.*?\\.tmp");
-                if (r.IsMatch(fn)) return false;
+                if (r.IsMatch(fi.Name)) return false;
                 r = new System.Text.RegularExpressions.Regex("~\\$.*?\\.doc");
-                if (r.IsMatch(fn)) return false;
+                if (r.IsMatch(fi.Name)) return false;
                 #endregion
 
                 //Check against backup space file limit

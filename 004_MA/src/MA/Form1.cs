@@ -141,6 +141,9 @@ namespace MA
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && (components != null))
+                components.Dispose();
+            base.Dispose(disposing);
         }
 
         private void ShowRenewButton(bool visible)
@@ -199,7 +202,7 @@ namespace MA
         void RefreshTips()
         {
             String tipsURL = BuildConfiguration.MemoTipsURL +
-                "?un=" + Configuration.Instance.UserName +
+                "?un=" + HttpUtility.UrlEncode(Configuration.Instance.UserName) +
                 "&istrial=" + (Configuration.Instance.IsTrialUser ? "1" : "0") +
                 "&ver=" + BuildConfiguration.BuildNumber +
                 "&" + Configuration.Instance.LangParameter;
@@ -990,7 +993,7 @@ namespace MA
             WebClient client = new WebClient();
             try
             {
-                System.Byte[] datares = client.DownloadData(BuildConfiguration.BaseWebURL + "/l/l1.php?u=" + HttpUtility.UrlEncode(Configuration.Instance.UserName) + "&p=" + HttpUtility.UrlEncode(Configuration.Instance.PassWord));
+                System.Byte[] datares = client.UploadValues(BuildConfiguration.BaseWebURL + "/l/l1.php", new System.Collections.Specialized.NameValueCollection { { "u", Configuration.Instance.UserName }, { "p", Configuration.Instance.PassWord } });
                 UTF8Encoding enc = new UTF8Encoding();
                 String responseFromServer = enc.GetString(datares);
                 Dictionary<WebserviceRequestPoster.ServerResponseParameter, String> parsedResponse = WebserviceRequestPoster.ParseResponse(responseFromServer);
@@ -1005,6 +1008,10 @@ namespace MA
             {
                 ErrorHandling.Instance.ReportError(exception);
             } 
+            finally
+            {
+                client.Dispose();
+            }
         }
 
         private void toolStripMenuItemDumpQueue_Click(object sender, EventArgs e)

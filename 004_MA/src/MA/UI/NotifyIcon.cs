@@ -121,14 +121,16 @@ namespace MA.UI
 
         /// <summary>
         /// While notifications are off, the context menu is hidden and restored later from
-        /// menuBack. Turning them on before ever turning them off sets the menu to null.
+        /// menuBack, which only the first of repeated offs keeps. Turning them on before ever
+        /// turning them off sets the menu to null.
         /// </summary>
         public bool NotificationsActive
         {
             set { 
                 if (!value)
                 {
-                    menuBack = maNotifyIcon.ContextMenu;
+                    if (notificationsActive)
+                        menuBack = maNotifyIcon.ContextMenu;
                     maNotifyIcon.ContextMenu = null;
                     notificationsActive = false;
                 }

@@ -25,9 +25,9 @@ namespace MA.Utility
                 Type cloneableType = field.FieldType.GetInterface("ICloneable", true);
                 if (cloneableType != null)
                 {
-                    // A cloneable field whose value is null throws here.
+                    // A cloneable field whose value is null stays null.
                     ICloneable cloneable = (ICloneable)field.GetValue(this);
-                    copyFields[index].SetValue(copy, cloneable.Clone());
+                    copyFields[index].SetValue(copy, cloneable == null ? null : cloneable.Clone());
                 }
                 else
                 {
@@ -42,7 +42,12 @@ namespace MA.Utility
                     Type dictionaryType = copyFields[index].FieldType.GetInterface("IDictionary", true);
                     int itemIndex = 0;
 
-                    if (listType != null)
+                    // A collection that is not cloneable itself was shared above; the copy gets a
+                    // collection of its own, built from the source's items.
+                    if (items != null && (listType != null || dictionaryType != null) && cloneableType == null)
+                        copyFields[index].SetValue(copy, Activator.CreateInstance(field.FieldType, items));
+
+                    if (listType != null && items != null)
                     {
                         // The copy list already holds the values set above. Cloneable items are
                         // replaced in place by index, and items that cannot be cloned stay shared
@@ -50,7 +55,7 @@ namespace MA.Utility
                         IList copyList = (IList)copyFields[index].GetValue(copy);
                         foreach (object item in items)
                         {
-                            cloneableType = item.GetType().GetInterface("ICloneable", true);
+                            cloneableType = item == null ? null : item.GetType().GetInterface("ICloneable", true);
                             if (cloneableType != null)
                             {
                                 ICloneable cloneableItem = (ICloneable)item;
@@ -59,19 +64,19 @@ namespace MA.Utility
                             itemIndex++;
                         }
                     }
-                    else if (dictionaryType != null)
+                    else if (dictionaryType != null && items != null)
                     {
                         IDictionary copyDictionary = (IDictionary)copyFields[index].GetValue(copy);
                         itemIndex = 0;
-                        foreach (DictionaryEntry entry in items)
+                        foreach (DictionaryEntry entry in (IDictionary)items)
                         {
-                            cloneableType = entry.Value.GetType().GetInterface("ICloneable", true);
+                            cloneableType = entry.Value == null ? null : entry.Value.GetType().GetInterface("ICloneable", true);
                             if (cloneableType != null)
                             {
                                 ICloneable cloneableValue = (ICloneable)entry.Value;
-                                // Only dictionary values are cloned, and keys stay shared. Writing
-                                // to the dictionary while iterating is safe only if the copy is a
-                                // different object from the source.
+                                // Only dictionary values are cloned, and keys stay shared. The copy
+                                // is a different object from the source, so writing to it while
+                                // iterating is safe.
                                 copyDictionary[entry.Key] = cloneableValue.Clone();
                             }
                             itemIndex++;

@@ -17,15 +17,15 @@ namespace MA.Utility
                 double converted = fileSize / (double)GbBytes;
                 return converted.ToString(".#") + " Gb";
             }
-            else if (fileSize > MbBytes)
+            else if (fileSize >= MbBytes)
             {
                 double converted = fileSize / (double)MbBytes;
                 return converted.ToString(".#") + " Mb";
             }
-            else if (fileSize > KbBytes)
+            else if (fileSize >= KbBytes)
             {
                 double converted = fileSize / (double)KbBytes;
-                return converted.ToString(".") + " Kb";
+                return converted.ToString(".#") + " Kb";
             }
             else
             {

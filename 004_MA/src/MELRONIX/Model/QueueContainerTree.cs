@@ -219,24 +219,27 @@ namespace MELRONIX.Model
 
         public bool AnyDescendantForced(string directory)
         {
-            PathNode node = PathCompositeManager.GetNodeFromPath(root, directory);
-            if (node == null)
-	        {
-                return false;
-	        }
-
-            bool anyForced = false;
-            VisitNodes(node, delegate(PathNode visited)
+            lock (sortedList)
             {
-                if (visited.ForceInclusion)
-                {
-                    anyForced = true;
-                    return false; // stop visit
-                }
-                return true; // keep visiting
-            });
+                PathNode node = PathCompositeManager.GetNodeFromPath(root, directory);
+                if (node == null)
+	            {
+                    return false;
+	            }
 
-            return anyForced;
+                bool anyForced = false;
+                VisitNodes(node, delegate(PathNode visited)
+                {
+                    if (visited.ForceInclusion)
+                    {
+                        anyForced = true;
+                        return false; // stop visit
+                    }
+                    return true; // keep visiting
+                });
+
+                return anyForced;
+            }
         }
 
         public void RemoveDirectory(string directory)
@@ -568,8 +571,8 @@ namespace MELRONIX.Model
             BackupFileInfo value;
             lock (sortedList)
             {
-                // The bound is checked against the cached count of non-excluded files.
-                if (orderFromTop >= Count)
+                // The bound is the sorted list's own length, excluded files included.
+                if (orderFromTop >= sortedList.Count)
                 {
                     value = null;
                 }

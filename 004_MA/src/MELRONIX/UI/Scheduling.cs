@@ -68,11 +68,12 @@ namespace MELRONIX.UI
             schedule = BramevioController.Instance.GetSchedulingInfo();
 
             // The item order must match the ScheduleMode values. The index is cast to and from the
-            // enum, with Continuous = 0, Hourly = 1, Daily = 2, Weekly = 3.
+            // enum, with Continuous = 0, Hourly = 1, Daily = 2, Weekly = 3, Monthly = 4.
             comboScheduleMode.Items.Add(ResourceText.Continuous);
             comboScheduleMode.Items.Add(ResourceText.Hourly);
             comboScheduleMode.Items.Add(ResourceText.Daily);
             comboScheduleMode.Items.Add(ResourceText.Weekly);
+            comboScheduleMode.Items.Add(ResourceText.Monthly);
 
             comboScheduleMode.SelectedIndex = (int)schedule.scheduleMode;
 
@@ -232,10 +233,11 @@ namespace MELRONIX.UI
                 {
                     try
                     {
-                        // The hour is assigned before the minute is parsed, so a bad minute part
-                        // leaves the new hour in place.
-                        schedule.startHour = Convert.ToInt32(split[0]);
+                        // Both parts are parsed before either is stored, so a bad part leaves
+                        // the stored time unchanged.
+                        int startHour = Convert.ToInt32(split[0]);
                         schedule.startMinute = Convert.ToInt32(split[1]);
+                        schedule.startHour = startHour;
                     }
                     catch (FormatException)
                     {

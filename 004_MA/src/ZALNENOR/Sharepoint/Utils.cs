@@ -47,12 +47,11 @@ namespace ZALNENOR.Sharepoint
 			string linkFilePath = urlFolder + "\\target.lnk";
 
 			FileStream filestream = new FileStream(linkFilePath, FileMode.Create);
-			Encoding encode = System.Text.Encoding.Default;
+			Encoding encode = System.Text.Encoding.GetEncoding(28591);
 			BinaryWriter binwriter = new BinaryWriter(filestream, encode);
 
-			// Each char goes through Encoding.Default. Characters below 0x80 always become one
-			// byte each, but anything above 0x7F becomes whatever the machine's code page gives
-			// it.
+			// Each char goes through Latin-1 (code page 28591), so every char up to 0xFF becomes
+			// the one byte of the same value, whatever the machine's code page.
 			binwriter.Write ('L');
 			binwriter.Write ('\0');
 			binwriter.Write ('\0');

@@ -256,6 +256,7 @@ namespace MA.Model.Network
                     {
                         // Se il file è listato nei file da escludere dal backup (è stato ricreato locale dopo l'elimilazione o è nestyato)
                         BackupQueueManager.Instance.PushAtTheEnd(fileInfo, false);
+                        continue;
                     }
 
                     // computers sleeping while backing up will report wrong backup speed
