@@ -62,6 +62,7 @@ namespace MA.Tests
         {
             BackupQueueManager engine = BackupQueueManager.Instance;
             engine.PushAtTheEnd(engine.FindFile(PathOf("docs", "report.doc")), true);
+            engine.PushAtTheEnd(engine.FindFile(PathOf("docs", "report.doc")), true);
 
             Assert.Equal(2, engine.GetFileClassCount(FileClass.Documents));
             Assert.Equal(1, engine.GetFileClassCountBackedup(FileClass.Documents));

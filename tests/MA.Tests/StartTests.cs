@@ -103,6 +103,7 @@ namespace MA.Tests
             Directory.CreateDirectory(userData);
             BackupLog log = new BackupLog();
             log.BackupBegun();
+            Assert.Equal(BackupCycle.BackupRunningStatus.Running, log.CurrentStatus);
             Serializer<List<BackupCycle>>.Serialize(log.BackupCycles, Path.Combine(userData, "backupResultsLog.dat"));
             BackupQueueSignalled queue = new BackupQueueSignalled();
             queue.Add(new BackupFileInfo { path = path, size = 7, lastModified = File.GetLastWriteTime(path), score = 1 });

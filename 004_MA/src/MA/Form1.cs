@@ -141,9 +141,6 @@ namespace MA
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (components != null))
-                components.Dispose();
-            base.Dispose(disposing);
         }
 
         private void ShowRenewButton(bool visible)
