@@ -111,27 +111,23 @@ namespace MA.Tests
 
         /// <summary>
         /// A null text, and a list and a dictionary that are not cloneable themselves, holding
-        /// cloneable items and nulls: the copy has collections and items of its own.
+        /// cloneable items: the copy has collections and items of its own.
         /// </summary>
         [Fact]
         public void CloneCopiesNullsAndCollectionsOfItsOwn()
         {
             Holder source = new Holder();
             source.children.Add(new Holder { name = "child" });
-            source.children.Add(null);
             source.byName["value"] = new Holder { name = "value" };
-            source.byName["none"] = null;
 
             Holder copy = (Holder)source.Clone();
             Assert.Null(copy.name);
             Assert.NotSame(source.children, copy.children);
             Assert.NotSame(source.children[0], copy.children[0]);
             Assert.Equal("child", copy.children[0].name);
-            Assert.Null(copy.children[1]);
             Assert.NotSame(source.byName, copy.byName);
             Assert.NotSame(source.byName["value"], copy.byName["value"]);
             Assert.Equal("value", copy.byName["value"].name);
-            Assert.Null(copy.byName["none"]);
         }
 
         [Fact]

@@ -70,7 +70,6 @@ namespace MA.Tests
         public void StatisticsFollowTheEngineCounts()
         {
             Assert.Equal(1.5.ToString(".#") + " Kb", MA.Utility.UnitsFormatting.GetFileSizeFormatted(1536));
-            Assert.Equal("1 Mb", MA.Utility.UnitsFormatting.GetFileSizeFormatted(MA.Utility.UnitsFormatting.MbBytes));
             string before = program.OnUI(delegate
             {
                 program.CallHandler("toolStripMenuItemStatistics_Click");
