@@ -12,8 +12,6 @@ namespace MA.Utility
 		public static bool Create( string siteURL,
 								   string strDavShortcutLocationPath )
 		{
-			int URLlength = siteURL.Length;
-
 			string strCompleteFolderPath = strDavShortcutLocationPath +  Path.DirectorySeparatorChar + siteName;
 			CheckDirExists(strCompleteFolderPath);
 
@@ -191,7 +189,7 @@ namespace MA.Utility
 			bytes.Add(0);
 			bytes.Add(0);
 			int siteLength = siteName.Length;
-			bytes.Add((byte)(ushort)(siteLength));
+			bytes.Add((byte)siteLength);
 			for (int i = 0; i < siteLength; i++)
 			{
 				bytes.Add(0);
@@ -200,7 +198,7 @@ namespace MA.Utility
 			bytes.Add(0);
 			bytes.Add(0);
 			bytes.Add(0);
-			bytes.Add((byte)(ushort)URLlength);
+			bytes.Add((byte)URLlength);
 			for (int i = 0; i < siteURL.Length; i++)
 			{
 				bytes.Add(0);
