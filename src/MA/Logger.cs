@@ -31,8 +31,7 @@ namespace MA
                 // cannot rotate the file twice.
                 lock (this)
                 {
-                    DateTime now = DateTime.Now;
-                    String logstring = now.ToLongTimeString() + ": " + str;
+                    String logstring = DateTime.Now.ToLongTimeString() + ": " + str;
                     String path = logPath;
                     // With no path set, the message is dropped without any file access.
                     if (path == null || path.Length == 0)
