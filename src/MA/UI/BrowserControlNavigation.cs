@@ -38,18 +38,6 @@ namespace MA.UI
             {
                 if(culture.TwoLetterISOLanguageName == lang)
                 {
-                    string fileUrlAllCultures = fileUrl + "." + culture.Name + ".html";
-                    if(File.Exists(fileUrlAllCultures))
-                    {
-                        return fileUrlAllCultures;
-                    }
-                }
-            }
-            
-            foreach(CultureInfo culture in CultureInfo.GetCultures(CultureTypes.AllCultures))
-            {
-                if(culture.TwoLetterISOLanguageName == lang)
-                {
                     string fileUrlNeutralCultures = fileUrl + "." + culture.Name + ".html";
                     if(File.Exists(fileUrlNeutralCultures))
                     {
@@ -58,11 +46,23 @@ namespace MA.UI
                 }
             }
             
+            foreach(CultureInfo culture in CultureInfo.GetCultures(CultureTypes.AllCultures))
+            {
+                if(culture.TwoLetterISOLanguageName == lang)
+                {
+                    string fileUrlAllCultures = fileUrl + "." + culture.Name + ".html";
+                    if(File.Exists(fileUrlAllCultures))
+                    {
+                        return fileUrlAllCultures;
+                    }
+                }
+            }
+            
             return fileUrl + ".html";
         }
         
         
-        private void webBrowser1_Navigated(object sender, WebBrowserNavigatedEventArgs e)
+        private void webControl_Navigated(object sender, WebBrowserNavigatedEventArgs e)
         {
             blockEvent.Set();
         }
@@ -70,19 +70,18 @@ namespace MA.UI
         private void DoNavigateViaPostShowTempURL(WebBrowser webControl, string url, string urlData)
         {
             this.webControl = webControl;
-            webControl.Navigated += new WebBrowserNavigatedEventHandler(webBrowser1_Navigated);
+            webControl.Navigated += new WebBrowserNavigatedEventHandler(webControl_Navigated);
             NavigateBlocking(GetWaitUrl());
             // A new delegate for the same instance and method compares equal, so this removes the
             // handler added above.
-            webControl.Navigated -= new WebBrowserNavigatedEventHandler(webBrowser1_Navigated);
+            webControl.Navigated -= new WebBrowserNavigatedEventHandler(webControl_Navigated);
         }
         
         public static void NavigateViaPostShowTempURL(System.Windows.Forms.WebBrowser webControl, string url, string urlData)
         {
             // Each call gets its own instance, so the event and the stored control are never
             // shared between calls.
-            BrowserControlNavigation temp = new BrowserControlNavigation();
-            temp.DoNavigateViaPostShowTempURL(webControl, url, urlData);
+            new BrowserControlNavigation().DoNavigateViaPostShowTempURL(webControl, url, urlData);
             // Runs only after the wait page has finished navigating, so the POST replaces it.
             NavigateViaPost(webControl, url, urlData);
         }
@@ -101,9 +100,8 @@ namespace MA.UI
         }
         public static void NavigateViaPost(System.Windows.Forms.WebBrowser webControl, string url, string urlData)
         {
-            UTF8Encoding encoding = new UTF8Encoding();
             // urlData is sent as its UTF-8 bytes, unchanged.
-            byte[] post = encoding.GetBytes(urlData);
+            byte[] post = new UTF8Encoding().GetBytes(urlData);
             webControl.Navigate(url, "", post, "Content-Type: application/x-www-form-urlencoded\r\n");
         }
     }
