@@ -8,9 +8,9 @@ namespace ZenviLix
     {
         unsafe private ServicePipe* servicePipe;
 
-        protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool f) 
+        protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) 
         {
-            if (f)
+            if (disposing)
             {
                 NativeModule.delete(servicePipe);
                 servicePipe = null;
@@ -19,7 +19,7 @@ namespace ZenviLix
         public void Dispose()
         {
             Dispose(true);
-            GC.SuppressFinalize((object)this);
+            GC.SuppressFinalize(this);
         }
     }
 }
@@ -78,16 +78,15 @@ public class GCBackupQueueContainerTree: MA.IQueueContainer, MA.Model.ICrawlingS
 
     virtual public unsafe void ReleaseLock() { NativeModule.ReleaseLock(nativeTree); }
 
-    unsafe protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool f)
+    unsafe protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        if (f)
+        if (disposing)
         {
-            NativeBackupQueueContainerTree* container = nativeTree;
-            if (container != null)
+            if (nativeTree != null)
             {                                                 
                 // The destructor runs before delete because delete only returns the memory.
-                NativeModule.DestructBackupQueueContainerTree(container);
-                NativeModule.delete(container);
+                NativeModule.DestructBackupQueueContainerTree(nativeTree);
+                NativeModule.delete(nativeTree);
                 // Clearing the field makes a second Dispose a no-op instead of a second destruct
                 // and free.
                 nativeTree = null;
