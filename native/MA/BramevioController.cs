@@ -14,7 +14,7 @@ namespace MA
         /// </summary>
         public delegate void LogPostDelegate(EventLog logEvent, [MarshalAs(UnmanagedType.U1)] bool updateExisting);
         public delegate void OnAccountProblemDelegate(UserAuthError error);
-        public delegate void OnCheckVersionDownloadURLDelegate(string p0);
+        public delegate void OnCheckVersionDownloadURLDelegate(string downloadURL);
         [return: MarshalAs(UnmanagedType.U1)]
         public delegate bool OnFailedConnectionToServicePromptDelegate();
         public delegate void OnUITrialToPurchasedTransitionDelegate();
@@ -125,8 +125,7 @@ namespace MA
 			{
                 // BeginInvoke takes its arguments as an object array, so the enum value is boxed
                 // into it.
-                object[] e = { authError };
-                this.uiControl.BeginInvoke(this.OnAccountProblem, e);
+                this.uiControl.BeginInvoke(this.OnAccountProblem, authError);
 			}
 		}
 		public void ForceRefreshOnlineUsage()
