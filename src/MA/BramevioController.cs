@@ -545,7 +545,7 @@ namespace MA
                 InitializeNotifyIcon(true);
 
                 //queue real backup stuff after a delay
-                delayStartTimer = new System.Timers.Timer(BuildConfiguration.DebuggingVeryFastUploading?(15 * 1000):(5 * 60 * 1000));
+                delayStartTimer = new System.Timers.Timer(BuildConfiguration.DebuggingVeryFastUploading?(15 * 1000):(BuildConfiguration.InitialStartupDelayMinutes * 60 * 1000));
                 // Fires once only, on the UI thread through the main window.
                 delayStartTimer.AutoReset = false;
                 delayStartTimer.SynchronizingObject = mainForm;
@@ -631,10 +631,10 @@ namespace MA
                 miSuspend = new MenuItem(MA.UI.ResourceText.MenuSuspend);
             else
                 miSuspend = new MenuItem(MA.UI.ResourceText.MenuActivate);
-            miSuspend.Click += new EventHandler(m3_Click);
+            miSuspend.Click += new EventHandler(miSuspend_Click);
 
             MenuItem miStatus = new MenuItem(MA.UI.ResourceText.MenuStatus);
-            miStatus.Click += new EventHandler(mi5_Click);
+            miStatus.Click += new EventHandler(miStatus_Click);
 
             MenuItem miLiveDrive = new MenuItem(MA.UI.ResourceText.MyLiveDrive);
             miLiveDrive.DefaultItem = true;
@@ -644,7 +644,7 @@ namespace MA
             if (HotKey != null)
                 s += "\t" + HotKey.GetHotkeyString();
             MenuItem miSearch = new MenuItem(s);
-            miSearch.Click += new EventHandler(mi9_Click);
+            miSearch.Click += new EventHandler(miSearch_Click);
 
             
             MenuItem miConfiguration = new MenuItem(MA.UI.ResourceText.Configuration);
@@ -767,7 +767,7 @@ namespace MA
             }
         }
 
-        private void m3_Click(object sender, EventArgs e)
+        private void miSuspend_Click(object sender, EventArgs e)
         {
             ToggleActive();
         }
@@ -782,13 +782,13 @@ namespace MA
             Instance.ShowLiveDisk();
         }
 
-        private void mi5_Click(object sender, EventArgs e)
+        private void miStatus_Click(object sender, EventArgs e)
         {
             ShowForm();
             mainForm.FocusOnStatusTab();
         }
 
-        private void mi9_Click(object sender, EventArgs e)
+        private void miSearch_Click(object sender, EventArgs e)
         {
             ShowForm();
             mainForm.FocusDefaultTab();
@@ -869,10 +869,8 @@ namespace MA
                 // still opens.
                 try
                 {
-                    MemoID mid = new MemoID(message);
-                    cs = mid.StringID;
-                    FileInfo fi = new FileInfo(message);
-                    ts = fi.Length;
+                    cs = new MemoID(message).StringID;
+                    ts = new FileInfo(message).Length;
                 }
                 catch (Exception) { }
 
