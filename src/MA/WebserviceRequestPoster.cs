@@ -41,7 +41,7 @@ namespace MA
                     {
                         // Example: offset 1000, segment 500, total 2000 and progress 0.5 give
                         // (500*0.5 + 1000) / 2000 = 0.625.
-                        adjustedProgress = (((float)currentSegmentSize * progress) + (float)segmentOffsetInTotalFile) / totalFileSize;
+                        adjustedProgress = ((currentSegmentSize * progress) + segmentOffsetInTotalFile) / totalFileSize;
                     }
                     else
                     {
@@ -152,7 +152,7 @@ namespace MA
         /// </summary>
         protected bool OnConnectionErrorShouldRetry(Exception ex)
         {
-            bool serverChecksIP = false;
+            bool shouldRetry = false;
 
             if (ex is WebException)
             {
@@ -162,14 +162,14 @@ namespace MA
                 {
                     if (PromptIgnoreHttpsCertificateProblems())
                     {
-                        serverChecksIP = true;
+                        shouldRetry = true;
                     }
                 }
             }
 
             SetServerError();
 
-            return serverChecksIP;
+            return shouldRetry;
         }
 
         /// <summary>
@@ -276,7 +276,7 @@ namespace MA
         /// <summary>
         /// Any exception from the connection, the write or GetResponse reaches the caller.
         /// </summary>
-        protected string DoPost(byte[] byte1, bool wantUpdateProgress)
+        protected string DoPost(byte[] postData, bool wantUpdateProgress)
         {
             if (requestAborted)
             {
@@ -288,7 +288,7 @@ namespace MA
             Request.UserAgent = "Bramevio";
             // This sets the length of the full body before the chunked transfer is turned on
             // below.
-            Request.ContentLength = byte1.Length;
+            Request.ContentLength = postData.Length;
 
 
             if (UseMultipart)
@@ -322,15 +322,15 @@ namespace MA
 
             ArtificialDelay();
             long sent = 0;
-            while (sent < byte1.Length)
+            while (sent < postData.Length)
             {
                 // The last batch is cut to the bytes that remain, so Write never reads past the
                 // array.
-                int batchsize = (int)Math.Min(byte1.Length - sent, neededBytesPerSec);
-                Request_st.Write(byte1, (int)sent, batchsize);
+                int batchsize = (int)Math.Min(postData.Length - sent, neededBytesPerSec);
+                Request_st.Write(postData, (int)sent, batchsize);
                 // Progress is based on the bytes written so far, including this batch, so the last
                 // batch reports 1.0.
-                float actualProgress = ((float)sent + (float)batchsize) / (float)byte1.Length;
+                float actualProgress = ((float)sent + batchsize) / postData.Length;
                 if (wantUpdateProgress)
                 {
                     transferProgress.NotifySendProgress(actualPathSending, actualProgress, batchsize, true);
@@ -347,7 +347,7 @@ namespace MA
             {
                 // Example: 50000 bytes in 250 ms gives 200000 B/s, which is clamped to 102400.
                 // Only posts that report progress update the rate.
-                bytePerSec = (int)((double)byte1.Length / (new TimeSpan(DateTime.Now.Ticks - benchmarkStart.Ticks)).TotalMilliseconds * 1000.0);
+                bytePerSec = (int)(postData.Length / (new TimeSpan(DateTime.Now.Ticks - benchmarkStart.Ticks)).TotalMilliseconds * 1000.0);
                 bytePerSec = Math.Max(1024, bytePerSec);
                 bytePerSec = Math.Min(100 * 1024, bytePerSec);
 
@@ -358,13 +358,13 @@ namespace MA
 
             Request_st.Close();
 
-            HttpWebResponse WebResponse = (HttpWebResponse)Request.GetResponse();
-            StreamReader Response_s = new StreamReader(WebResponse.GetResponseStream(), System.Text.Encoding.UTF8);
+            HttpWebResponse response = (HttpWebResponse)Request.GetResponse();
+            StreamReader Response_s = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
 
             string ResponseString = Response_s.ReadToEnd();
 
             Response_s.Close();
-            WebResponse.Close();
+            response.Close();
 
             return ResponseString;
         }
@@ -429,30 +429,20 @@ namespace MA
 
         private string PathToFileName( string path )
         {
-            string ret = "";
-
             // Both separator kinds are turned into one marker, so a single split finds the last
             // path component.
             path = path.Replace('/', '#');
             path = path.Replace('\\', '#');
 
             string[] p = path.Split('#');
-            int last = p.Length - 1;
-            ret = p[last];
-
-            return ret;
+            return p[p.Length - 1];
         }
         
         private string FileNameToExtension( string fn )
         {
-            string ret = "";
-
             // A name with no '.' returns the whole name.
             string[] f = fn.Split('.');
-            int ext = f.Length - 1;
-            ret = f[ext];
-
-            return ret;
+            return f[f.Length - 1];
         }
     }
 }
