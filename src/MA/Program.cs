@@ -41,12 +41,12 @@ namespace MA
         {
             string[] arguments = null;
             CommandLineParser.LoadRdpCommandLineArgs(ref arguments);
-            int tag = CommandLineParser.RdpCommandLineArgsStartWith;
-            if (arguments.Length < tag + 2 || Array.IndexOf(ShellTags, arguments[tag]) < 0)
+            int tagIndex = CommandLineParser.RdpCommandLineArgsStartWith;
+            if (arguments.Length < tagIndex + 2 || Array.IndexOf(ShellTags, arguments[tagIndex]) < 0)
                 return;
             BramevioController controller = BramevioController.Instance;
             controller.mainForm.BeginInvoke(new InterprocessMessages.OnMessageReceivedDelegate(controller.OnMessageReceivedFromShell),
-                arguments[tag], arguments[tag + 1]);
+                arguments[tagIndex], arguments[tagIndex + 1]);
         }
     }
 }
