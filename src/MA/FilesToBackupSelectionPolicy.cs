@@ -11,7 +11,7 @@ namespace MA
     /// </summary>
     public class FilesToBackupSelectionPolicy
     {
-        static string[] PathEndsWidthExclude = new string[0];
+        static string[] PathEndsWithExclude = new string[0];
         /// <summary>
         /// Matched with Contains on the lowercased path, so a hit anywhere in the path excludes the
         /// file, even in a folder name such as "thumbs.db.old".
@@ -125,12 +125,12 @@ namespace MA
                 // System attributes, so an ordinary folder with one of these names is still backed
                 // up.
                 string[] possibleRecycleBinPaths = new string[] {"$recycle.bin","recycled", "recycler"};
-                foreach(string rr in possibleRecycleBinPaths)
+                foreach(string recycleBinName in possibleRecycleBinPaths)
                 {
-                    string rp = drivePath + rr;
-                    if (CheckRecycleBinPath(rp))
+                    string recycleBinPath = drivePath + recycleBinName;
+                    if (CheckRecycleBinPath(recycleBinPath))
                     {
-                        AddExludeFolder(rp);
+                        AddExludeFolder(recycleBinPath);
                     }
                 }
             }
@@ -315,14 +315,14 @@ namespace MA
                 // folders to back up.
                 if (!MatchPath(foldersToBackup, fi.DirectoryName)) return false;//references to foldersToBackup implicitly
 
-                foreach (string xfxlwr in PathEndsWidthExclude)
-                    if (FilenameLowercase.EndsWith(xfxlwr))
+                foreach (string excludedEnding in PathEndsWithExclude)
+                    if (FilenameLowercase.EndsWith(excludedEnding))
                     {
                         return false;
                     }
 
-                foreach (string xfxlwr in PathContainsExclude)
-                    if (FilenameLowercase.Contains(xfxlwr))
+                foreach (string excludedPart in PathContainsExclude)
+                    if (FilenameLowercase.Contains(excludedPart))
                     {
                         return false;
                     }
