@@ -164,8 +164,8 @@ namespace MA
 
 
             // 60*60*24*10 = 864000 seconds, which is 10 days between full scans.
-            int ScanTimeSeconds = 60 * 60 * 24 * 10;
-            int FSJustStartedWaitForSeconds = 15 * 60 ; //15 Minutes..
+            int ScanTimeSeconds = 60 * 60 * 24 * BuildConfiguration.CrawlerRestartIntervalDays;
+            int FSJustStartedWaitForSeconds = BuildConfiguration.CrawlerDelayStartAfterProgramStartMinutes * 60 ; //15 Minutes..
 
             if (BuildConfiguration.DebuggingVeryFastUploading)
             {//For quicker debugging:
@@ -173,7 +173,7 @@ namespace MA
                 ScanTimeSeconds = 60; 
             }
 
-            TimeSpan timeSpan_LastScanned_and_Now = new System.TimeSpan(DateTime.Now.Subtract(Configuration.Instance.BackupStatistics.dateCrawlingLastFinished).Ticks);
+            TimeSpan timeSpan_LastScanned_and_Now = DateTime.Now.Subtract(Configuration.Instance.BackupStatistics.dateCrawlingLastFinished);
             
             
             TimeSpan timeSpan_TickCountOffset = TimeSpan.FromMilliseconds((uint)System.Environment.TickCount);
