@@ -140,9 +140,7 @@ namespace MA
                 // The clamp keeps the log argument at 11 or more, so a backup taken within the
                 // last second still gives a defined positive value.
                 deltaSeconds = Math.Max(deltaSeconds, 1);
-                double f = AgeFactorFromSecondsInverse(deltaSeconds);
-
-                return f;
+                return AgeFactorFromSecondsInverse(deltaSeconds);
             }
             else
                 return BackupScoreOffset;
@@ -207,7 +205,7 @@ namespace MA
 
             // Linear from 1 at zero bytes to 0 at 10 MB. For example, 5 MB gives 0.5. Anything
             // over 10 MB jumps back to 1.0.
-            double normalizedSize = 1.0 - ((this.fileSize + 0.0) / (1048576.0 * 10));
+            double normalizedSize = 1.0 - ((this.fileSize + 0.0) / BigFileThreshold);
             return 1.0 * normalizedSize;
         }
     }

@@ -228,13 +228,11 @@ namespace MA
         public List<BackupStatus> GetFailuresReport()
         {
             List<BackupStatus> failedList = new List<BackupStatus>();
-            List<BackupFileInfo> backupList = queueContainer.Items;
-            foreach (BackupFileInfo fileInfo in backupList)
+            foreach (BackupFileInfo fileInfo in queueContainer.Items)
             {
                 if (EventLogResultCode.IsResultCodeError(fileInfo.lastResultCode))
                 {
-                    BackupStatus backupStatus = BackupStatus.FromFileInfo(fileInfo);
-                    failedList.Add(backupStatus);
+                    failedList.Add(BackupStatus.FromFileInfo(fileInfo));
                 }
             }
 
@@ -259,8 +257,7 @@ namespace MA
         public List<BackupFileInfo> GetAndRemovePermanentFailures(bool includeExcludedFiles)
         {
             List<BackupFileInfo> list = new List<BackupFileInfo>();
-            List<BackupFileInfo> fileList = queueContainer.Items;
-            foreach (BackupFileInfo fileInfo in fileList)
+            foreach (BackupFileInfo fileInfo in queueContainer.Items)
             {
                 if (EventLogResultCode.IsResultCodeError(fileInfo.lastResultCode) ||
                     (includeExcludedFiles && fileInfo.ExcludeFromBackup))
@@ -309,9 +306,8 @@ namespace MA
                 {
                     // Here the failure time takes the place that PushAtTheEnd fills with the
                     // backup start date.
-                    BackupPriorityMetric metric = new BackupPriorityMetric(path, fileInfo.lastModified,
-                        fileInfo.lastBackup, fileInfo.NumOfBackups, fileInfo.timeOfLastFailure, fileInfo.size);
-                    return metric.GetScore();
+                    return new BackupPriorityMetric(path, fileInfo.lastModified,
+                        fileInfo.lastBackup, fileInfo.NumOfBackups, fileInfo.timeOfLastFailure, fileInfo.size).GetScore();
                 });
 
                 // The empty latches are reset to match the new counts, so an emptied side does not
