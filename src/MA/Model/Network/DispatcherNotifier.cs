@@ -20,13 +20,10 @@ namespace MA.Model.Network
         /// </summary>
         private string PathToFileName(string path)
         {
-            string filename = "";
             path = path.Replace('/', '#');
             path = path.Replace('\\', '#');
             string[] parts = path.Split('#');
-            int i = parts.Length - 1;
-            filename = parts[i];
-            return filename;
+            return parts[parts.Length - 1];
         }
 
         private BackupFileInfo fileInfoPrefetch = null;

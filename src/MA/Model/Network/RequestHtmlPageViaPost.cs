@@ -13,8 +13,7 @@ namespace MA.Model.Network
     {
         public static string GetHtmlPage(string urlPost, string postRequest)
         {
-            RequestHtmlPageViaPost r = new RequestHtmlPageViaPost();
-            return r.DoGet(urlPost, postRequest);
+            return new RequestHtmlPageViaPost().DoGet(urlPost, postRequest);
         }
 
         string DoGet(string urlPost, string postRequest)
