@@ -277,7 +277,7 @@ namespace MA
             this.buttonEnterActivationCode.ForeColor = System.Drawing.Color.Green;
             this.buttonEnterActivationCode.Name = "buttonEnterActivationCode";
             this.buttonEnterActivationCode.UseVisualStyleBackColor = false;
-            this.buttonEnterActivationCode.Click += new System.EventHandler(this.button4_Click);
+            this.buttonEnterActivationCode.Click += new System.EventHandler(this.buttonEnterActivationCode_Click);
             // 
             // buttonPurchaseNow
             // 
@@ -288,7 +288,7 @@ namespace MA
             this.buttonPurchaseNow.ForeColor = System.Drawing.Color.Green;
             this.buttonPurchaseNow.Name = "buttonPurchaseNow";
             this.buttonPurchaseNow.UseVisualStyleBackColor = false;
-            this.buttonPurchaseNow.Click += new System.EventHandler(this.button3_Click);
+            this.buttonPurchaseNow.Click += new System.EventHandler(this.buttonPurchaseNow_Click);
             // 
             // checkBoxAutoThrottle
             // 
@@ -338,7 +338,7 @@ namespace MA
             this.checkBoxFileInfo.Name = "checkBoxFileInfo";
             this.toolTip1.SetToolTip(this.checkBoxFileInfo, resources.GetString("checkBoxFileInfo.ToolTip"));
             this.checkBoxFileInfo.UseVisualStyleBackColor = true;
-            this.checkBoxFileInfo.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged);
+            this.checkBoxFileInfo.CheckedChanged += new System.EventHandler(this.checkBoxFileInfo_CheckedChanged);
             // 
             // pictureSystem
             // 
@@ -428,7 +428,7 @@ namespace MA
             this.buttonOptions.Name = "buttonOptions";
             this.toolTip1.SetToolTip(this.buttonOptions, resources.GetString("buttonOptions.ToolTip"));
             this.buttonOptions.UseVisualStyleBackColor = true;
-            this.buttonOptions.Click += new System.EventHandler(this.button1_Click_1);
+            this.buttonOptions.Click += new System.EventHandler(this.buttonOptions_Click);
             // 
             // contextMenuStripOptions
             // 

@@ -20,7 +20,7 @@ namespace MA
     public partial class Form1 : Form
     {
         public delegate void VoidDelegate();
-        public delegate void AuthProblemDelegate(UserAuthError serAuthError);
+        public delegate void AuthProblemDelegate(UserAuthError authError);
         private delegate void SetTextCallback(MA.Model.EventLog log);
         private delegate void SetErrorDelegate( ResultCode resultCode, ErrorLevel errorLevel);
         private delegate void OnUploadProgressDelegate(string path, float progress, string bandwidth);
@@ -50,7 +50,7 @@ namespace MA
         public VoidDelegate OnTerminateProgram;
         public VoidDelegate OnUIRefresh;
 
-        private List<UITab> lastTimeTabSelected = new List<UITab>();
+        private List<UITab> uiTabs = new List<UITab>();
         WebBrowser TipsWebBrowser = new WebBrowser();
         Timer showFtpTimer = new Timer();
         UIStatus uiStatus = new UIStatus();
@@ -73,10 +73,10 @@ namespace MA
         {
             InitializeComponent();
 
-            lastTimeTabSelected.Add(new UITabSearch());
-            lastTimeTabSelected.Add(new UITabBrowse());
-            lastTimeTabSelected.Add(new UITabStatus());
-            lastTimeTabSelected.Add(new UITabHelp());
+            uiTabs.Add(new UITabSearch());
+            uiTabs.Add(new UITabBrowse());
+            uiTabs.Add(new UITabStatus());
+            uiTabs.Add(new UITabHelp());
 
             trackBarBackupSpeed.Maximum = 5;
             trackBarBackupSpeed.Minimum = 0;
@@ -97,7 +97,7 @@ namespace MA
             ResultLog.Instance.OnPathMessagePosted += OnPathLogMessage;
             ResultLog.Instance.OnBackupComplete += OnBackupComplete;
 
-            dataGridViewLog.CellClick += new DataGridViewCellEventHandler(dataGridViewLog_CellContentClick);
+            dataGridViewLog.CellClick += new DataGridViewCellEventHandler(dataGridViewLog_CellClick);
 
             UpdateViewMode();
 
@@ -280,11 +280,11 @@ namespace MA
             
             String[] extensions = BackupFileClasses.GetClassExtensions(theClass);
             String[] extensionsDescription = BackupFileClasses.GetClassExtensionsDescriptions(theClass);
-            String lastExt = "";
+            String lastDescription = "";
             String lastExtPrinted = "";
             for (int i = 0; i < extensions.Length; i++)
             {
-                if (extensionsDescription[i].Equals(lastExt))
+                if (extensionsDescription[i].Equals(lastDescription))
                 {
                     lastExtPrinted += ", " + extensions[i];
                 }
@@ -297,7 +297,7 @@ namespace MA
                     }
                     lastExtPrinted = extensionsDescription[i] + " (" + extensions[i];
                 }
-                lastExt = extensionsDescription[i];
+                lastDescription = extensionsDescription[i];
             }
             if (lastExtPrinted.Length > 0)
             {
@@ -388,8 +388,7 @@ namespace MA
         {
             if (rowIndex >= dataGridViewLog.Rows.Count)
                 return "";
-            string fullPath = dataGridViewLog.Rows[rowIndex].Cells[CellIndexInfo].ToolTipText;
-            return fullPath;
+            return dataGridViewLog.Rows[rowIndex].Cells[CellIndexInfo].ToolTipText;
         }
 
         void ScrollToRow(int rowIndex)
@@ -422,7 +421,7 @@ namespace MA
             Focus();
         }
 
-        private void dataGridViewLog_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        private void dataGridViewLog_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             ShowRowFileInfo(e.RowIndex, true);
         }
@@ -446,7 +445,7 @@ namespace MA
 
             try
             {
-                foreach (UITab tab in lastTimeTabSelected)
+                foreach (UITab tab in uiTabs)
                 {
                     tab.parent = this;
                     tab.Initialize();
@@ -535,7 +534,7 @@ namespace MA
         private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
         {
             TabControl currentTab = (TabControl)sender;
-            lastTimeTabSelected[currentTab.SelectedIndex].OnSelected();
+            uiTabs[currentTab.SelectedIndex].OnSelected();
         }
         #endregion
 
@@ -578,8 +577,7 @@ namespace MA
 
             if (dataGridViewLog.InvokeRequired)
             {
-                SetTextCallback d = new SetTextCallback(AddLog);
-                this.Invoke(d, new object[] { logEvent });
+                this.Invoke(new SetTextCallback(AddLog), new object[] { logEvent });
                 return;
             }
             try
@@ -606,12 +604,12 @@ namespace MA
                         dataGridViewLog.ClearSelection();
                     }
 
-                    dataGridViewLog.Rows[0].Cells[0].ToolTipText = logEvent.filename;
+                    dataGridViewLog.Rows[0].Cells[CellIndexInfo].ToolTipText = logEvent.filename;
                     if (dataGridViewLog.Rows.Count > MaxLogRows)
                     {
                         DataGridViewRow r = dataGridViewLog.Rows[MaxLogRows];
                         dataGridViewLog.Rows.RemoveAt(MaxLogRows);                        
-                        DataGridViewImageCell cell = (DataGridViewImageCell)r.Cells[0];
+                        DataGridViewImageCell cell = (DataGridViewImageCell)r.Cells[CellIndexInfo];
                         if (cell.Value != null)
                         {
                             Image img = (Image)cell.Value;
@@ -644,8 +642,7 @@ namespace MA
         {
             if (dataGridViewLog.InvokeRequired)
             {
-                ResultLog.LogUpdateStatus del = new ResultLog.LogUpdateStatus(ModifyLogStatus);
-                this.Invoke(del, new object[] { path, resultCode, errorLevel });
+                this.Invoke(new ResultLog.LogUpdateStatus(ModifyLogStatus), new object[] { path, resultCode, errorLevel });
                 return;
             }
             DoModifyLogStatus(path, resultCode, errorLevel);
@@ -681,7 +678,7 @@ namespace MA
             {
                 return;
             }
-            dataGridViewLog.Rows[row].Cells[2].Value = MA.Model.EventLog.GetResultCodeString(resultCode, errorLevel);
+            dataGridViewLog.Rows[row].Cells[CellIndexStatus].Value = MA.Model.EventLog.GetResultCodeString(resultCode, errorLevel);
             UpdateFileInfo(path, false);
         }
 
@@ -715,8 +712,7 @@ namespace MA
                 this.Invoke(new LogPathMessageDelegate(OnPathLogMessage), new object[] { path, message });
                 return;
             }
-            object[] theRow1 = { MA.Properties.Resources.Info16x16, path, message, -10.0f };
-            AddLogRow(theRow1);
+            AddLogRow(new object[] { MA.Properties.Resources.Info16x16, path, message, ErrorColorCodes.Null });
         }
 
         public void OnLogMessage(String logString)
@@ -726,8 +722,7 @@ namespace MA
                 this.Invoke(new LogMessageDelegate(OnLogMessage), new object[] { logString });
                 return;
             }
-            object[] theRow1 = { null, logString, "", -10.0f };
-            AddLogRow(theRow1);
+            AddLogRow(new object[] { null, logString, "", ErrorColorCodes.Null });
             SetLogRowImage(0, MA.Properties.Resources.ImageEmpty);
         }
 
@@ -777,8 +772,7 @@ namespace MA
         {
             if (label1.InvokeRequired)
             {
-                SetSuspend d = new SetSuspend(Suspend);
-                this.Invoke(d);
+                this.Invoke(new SetSuspend(Suspend));
                 return;
             }
 
@@ -820,8 +814,7 @@ namespace MA
         {
             if (label.InvokeRequired)
             {
-                SetLabelDelegate d = new SetLabelDelegate(SetLabelCrossThread);
-                this.Invoke(d, new object[] { label, text });
+                this.Invoke(new SetLabelDelegate(SetLabelCrossThread), new object[] { label, text });
                 return;
             }
             label.Text = text;
@@ -837,8 +830,7 @@ namespace MA
         {
             if (this.InvokeRequired)
             {
-                VoidDelegate d = new VoidDelegate(NotifyWaitingForFiles);
-                this.Invoke(d);
+                this.Invoke(new VoidDelegate(NotifyWaitingForFiles));
                 return;
             }
 
@@ -850,13 +842,13 @@ namespace MA
         #endregion
 
         #region FNC
-        private static String GetWorkingOnText(String sFn, long fileSize)
+        private static String GetWorkingOnText(String fileName, long fileSize)
         {
-            if (sFn.Length == 0)
+            if (fileName.Length == 0)
             {
                 return "";
             }
-            return ResourceText.WorkingOn + " " + sFn + " (" + UnitsFormatting.GetFileSizeFormatted(fileSize) + ")";                                
+            return ResourceText.WorkingOn + " " + fileName + " (" + UnitsFormatting.GetFileSizeFormatted(fileSize) + ")";                                
         }
         #endregion
 
@@ -867,7 +859,7 @@ namespace MA
             Process.Start("notepad.exe", "\"" + dumpPath + "\"");
         }
 
-        private void button1_Click_1(object sender, EventArgs e)
+        private void buttonOptions_Click(object sender, EventArgs e)
         {  
             contextMenuStripOptions.Show(buttonOptions, new Point(0, buttonOptions.Height));
         }
@@ -1120,7 +1112,7 @@ namespace MA
 
         private void Form1_FormClosing(object sender, FormClosingEventArgs e)
         {
-            foreach (UITab tab in lastTimeTabSelected)
+            foreach (UITab tab in uiTabs)
             {
                 tab.FormClosed();
             }
@@ -1195,40 +1187,40 @@ namespace MA
                 return;
             }
 
-            System.Windows.Forms.ContextMenu TestContextMenu = new System.Windows.Forms.ContextMenu();
+            System.Windows.Forms.ContextMenu popupMenu = new System.Windows.Forms.ContextMenu();
             MenuItem lowerFilePriority = new MenuItem(ResourceText.LowerFilePriority);
             lowerFilePriority.Click += new System.EventHandler(this.LowerFilePrioritySelected);
-            TestContextMenu.MenuItems.Add(lowerFilePriority);
+            popupMenu.MenuItems.Add(lowerFilePriority);
 
 			MenuItem lowerFileTypePriority = new MenuItem(ResourceText.LowerFilePriorityForExtension + Path.GetExtension(rightClickFileSelected));
 			lowerFileTypePriority.Click += new System.EventHandler(this.LowerFilePriorityForExtension);
-			TestContextMenu.MenuItems.Add(lowerFileTypePriority);
+			popupMenu.MenuItems.Add(lowerFileTypePriority);
 
-			TestContextMenu.MenuItems.Add(new MenuItem("-"));
+			popupMenu.MenuItems.Add(new MenuItem("-"));
 
             MenuItem openFile = new MenuItem(ResourceText.Open);
             openFile.Click += new System.EventHandler(this.OpenFile);
-            TestContextMenu.MenuItems.Add(openFile);
+            popupMenu.MenuItems.Add(openFile);
 
             MenuItem openFolder = new MenuItem(ResourceText.OpenLocalFolder);
             openFolder.Click += new System.EventHandler(this.OpenFileFolder);
-            TestContextMenu.MenuItems.Add(openFolder);
+            popupMenu.MenuItems.Add(openFolder);
 
-            TestContextMenu.MenuItems.Add(new MenuItem("-"));
+            popupMenu.MenuItems.Add(new MenuItem("-"));
 
             MenuItem archiveStatus = new MenuItem(ResourceText.ArchiveStatus);
             archiveStatus.Click += new System.EventHandler(this.ArchiveStatus);
-            TestContextMenu.MenuItems.Add(archiveStatus);
+            popupMenu.MenuItems.Add(archiveStatus);
 
             BackupFileInfo info = BackupQueueManager.Instance.FindFile(rightClickFileSelected);
             if ((info != null) && EventLogResultCode.IsResultCodeError(info.lastResultCode))
             {
                 MenuItem showServerResponse = new MenuItem(ResourceText.ShowServerResponse);
                 showServerResponse.Click += new System.EventHandler(this.ShowServerResponse);
-                TestContextMenu.MenuItems.Add(showServerResponse);
+                popupMenu.MenuItems.Add(showServerResponse);
             }
 
-            TestContextMenu.Show(this, this.PointToClient(Control.MousePosition), LeftRightAlignment.Right);
+            popupMenu.Show(this, this.PointToClient(Control.MousePosition), LeftRightAlignment.Right);
         }
         #endregion
 
@@ -1268,7 +1260,7 @@ namespace MA
             dataGridViewLog.ClearSelection();
         }
 
-        private void checkBox1_CheckedChanged(object sender, EventArgs e)
+        private void checkBoxFileInfo_CheckedChanged(object sender, EventArgs e)
         {
             if (manuallyCheckingFileInfo)
             {
@@ -1331,12 +1323,12 @@ namespace MA
 
         }
 
-        private void button3_Click(object sender, EventArgs e)
+        private void buttonPurchaseNow_Click(object sender, EventArgs e)
         {
             BramevioController.Instance.LaunchAccountRenewURL("purchasenow");
         }
 
-        private void button4_Click(object sender, EventArgs e)
+        private void buttonEnterActivationCode_Click(object sender, EventArgs e)
         {
             BramevioController.Instance.LaunchAccountRenewURL("entercode");
         }
