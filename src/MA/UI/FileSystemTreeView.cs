@@ -309,8 +309,7 @@ namespace MA.UI
             if (manualChecking) return;
             TreeNode affectedNode = e.Node;
             
-            bool newChecked = affectedNode.Checked;
-            CheckNodeAndChildren(affectedNode, newChecked);
+            CheckNodeAndChildren(affectedNode, affectedNode.Checked);
 
             // Rebuilds both maps from the whole tree after every user click.
             Acquire ();
@@ -319,17 +318,14 @@ namespace MA.UI
         private TreeNode CheckNodeAndChildren
             (TreeNode root_dir, bool chk)
         {
-            TreeNode _current_node;
-
             //General Loop for our sub tree
             foreach (TreeNode curr_node in root_dir.Nodes)
             {
-                _current_node = curr_node;
                 manualChecking = true;
-                _current_node.Checked = chk;
+                curr_node.Checked = chk;
                 manualChecking = false;
                 if (curr_node.Nodes.Count > 0)
-                    _current_node = CheckNodeAndChildren(curr_node, chk);
+                    CheckNodeAndChildren(curr_node, chk);
             }
 
             //It returns the root folder
