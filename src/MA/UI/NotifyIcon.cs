@@ -200,7 +200,7 @@ namespace MA.UI
                 notifyText = ResourceText.ScanInProgress + ": " +
                              BackupQueueManager.Instance.NumFiles + " " + ResourceText.Files +
                              " (" +
-                             string.Format("{0:#,##0;(#,##0);Zero}", BackupQueueManager.Instance.GetTotalSize()/(1024*1024)) +
+                             string.Format("{0:#,##0;(#,##0);Zero}", BackupQueueManager.Instance.GetTotalSize()/UnitsFormatting.MbBytes) +
                              " Mb)";
             }
             notifyText += "\n" + ResourceText.BackupInProgress;
