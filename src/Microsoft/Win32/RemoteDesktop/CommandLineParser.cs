@@ -33,8 +33,7 @@ namespace Microsoft.Win32.RemoteDesktop
             IntPtr argv = SafeCommandLineToArgvW(CommandLine, out argc);
             if (IntPtr.Zero == argv)
             {
-                Exception e = new Exception("MyCommandLineToArgv returned invalid data pointer [" + CommandLine + "]", new SystemCallException("CommandLineToArgvW", SystemCallException.GetLastError()));
-                throw e;
+                throw new Exception("MyCommandLineToArgv returned invalid data pointer [" + CommandLine + "]", new SystemCallException("CommandLineToArgvW", SystemCallException.GetLastError()));
             }
 
             // Arguments are read in order; each one is a native string pointer stored at offset i
@@ -43,8 +42,7 @@ namespace Microsoft.Win32.RemoteDesktop
             for (uint i = 0; i < argc; ++i)
             {
                 IntPtr s = Marshal.ReadIntPtr(argv, (int)(i * Marshal.SizeOf(typeof(IntPtr))));
-                string arg = Marshal.PtrToStringAuto(s);
-                Arguments[i] = arg;
+                Arguments[i] = Marshal.PtrToStringAuto(s);
             }
             Marshal.FreeHGlobal(argv);
             return argc;
@@ -63,8 +61,7 @@ namespace Microsoft.Win32.RemoteDesktop
         // CommandLine loader (inserted for debugging desktopsharing).
         public static void LoadRdpCommandLineArgs(ref string[] Arguments)
         {
-            string CommandLine = Environment.CommandLine;
-            uint argc = CommandLineToArgv(CommandLine, out Arguments);
+            CommandLineToArgv(Environment.CommandLine, out Arguments);
         }
 
         public static uint LoadRdpCommandLineArgsWithNull ( ref string[] Arguments )
@@ -78,10 +75,7 @@ namespace Microsoft.Win32.RemoteDesktop
             // An explicit NUL is appended before parsing, which CommandLineToArgv then passes to
             // the native parser.
             sb.Append ("\0");
-            string sNew = sb.ToString();
-            uint argc = CommandLineToArgv(sNew, out Arguments);
-
-            return argc;
+            return CommandLineToArgv(sb.ToString(), out Arguments);
         }
 
         #endregion
