@@ -41,10 +41,10 @@ namespace ZALNENOR.Sharepoint
 		/// Writes target.lnk byte by byte. FileMode.Create replaces any earlier target.lnk in the
 		/// folder.
 		/// </summary>
-		static private string CreateLinkFile(string urlFolder, string siteURL,  string siteName)
+		static private string CreateLinkFile(string folderPath, string siteURL,  string siteName)
 		{
 			// The folder path comes without a trailing separator, so one is added here.
-			string linkFilePath = urlFolder + "\\target.lnk";
+			string linkFilePath = folderPath + "\\target.lnk";
 
 			FileStream filestream = new FileStream(linkFilePath, FileMode.Create);
 			Encoding encode = System.Text.Encoding.GetEncoding(28591);
