@@ -175,15 +175,15 @@ namespace MELRONIX.Model
                 // the tree is reached with nothing found, the whole tree is searched from root.
                 while (lastCrawledParentNode != null)
                 {
-                    string temp = GetNextFolderToCrawlFrom(lastCrawledParentNode, ref forceInclusion);
-                    if (temp == null)
+                    string nextFolder = GetNextFolderToCrawlFrom(lastCrawledParentNode, ref forceInclusion);
+                    if (nextFolder == null)
                     {
                         // Continue searching in an ancestor.
                         lastCrawledParentNode = lastCrawledParentNode.Father;
                     }
                     else
                     {
-                        return temp;
+                        return nextFolder;
                     }
                 }
                 // A null result here means no directory in the tree is still uncrawled.
